@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Receives game-wide lifecycle events.
+/// </summary>
+public interface IGlobalEventsListener
+{
+	void OnNewGame		();
+	void OnLevelRestart	();
+	void OnGameOver		();
+}
