@@ -17,7 +17,7 @@ public static class XmlRpcHandler
 	{
 		get
 		{
-			return @"http://game-server.example/";
+			return Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? @"http://game-server.example/";
 		}
 	}
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// Server answer to FindUserGC; nothing in it is read.
+/// </summary>
+public class FindUserGCResponse : XmlRpcResponseBase
+{
+    public FindUserGCResponse() : base(XmlRpcHandler.RequestType.FindUserGC)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Server answer to SetUserIdGP: success or an error.
+/// </summary>
+public class SetUserIdGPResponse : XmlRpcResponseBase
+{
+    public SetUserIdGPResponse() : base(XmlRpcHandler.RequestType.SetUserIdGP)
+    {
+    }
+}
