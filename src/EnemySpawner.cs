@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AssemblyUtilityUnity;
 using UnityEngine;
 
 public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener

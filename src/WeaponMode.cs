@@ -2,8 +2,6 @@ using JetBrains.Annotations;
 
 using UnityEngine;
 
-using NMatchThree.Match3.Control;
-
 /// <summary>
 /// Game mode that spawns the profile's weapon with infinite hits, plays background music, and ramps
 /// a shared speed factor over time.
