@@ -6,7 +6,7 @@ using UnityEngine;
 /// Shared registry and capability flags for power-ups; static aggregates combine the flags of every
 /// live or running buff.
 /// </summary>
-public abstract class AbstractBuff : MonoBehaviour
+public abstract class AbstractBuff : MonoBehaviour, IBuff2
 {
     /// <summary>
     /// Holds buffs between Execute and Stop or destruction; the "Any" and "All" queries read this

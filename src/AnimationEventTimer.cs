@@ -97,7 +97,7 @@ public class AnimationEventTimer : MonoBehaviour
 
     public void StartTimer(Unit.MainAnimationState animation)
     {
-        if (_unit == null || animation == Unit.MainAnimationState.None)
+        if (_unit == null || animation == Unit.MainAnimationState.Null)
         {
             return;
         }

@@ -340,7 +340,7 @@ public class BillingController : MonoBehaviour
             return;
         }
 
-        var type = purchaseResultType == PurchaseResultBase.PurchaseResultType.Failed ? PopupController.PopupType.Error : PopupController.PopupType.Success;
+        var type = purchaseResultType == PurchaseResultBase.PurchaseResultType.Failed ? PopupController.PopupType.Error : PopupController.PopupType.Info;
         var messageId = string.Empty;
         switch (purchaseResultType)
         {

@@ -40,7 +40,7 @@ public abstract class BuffProfile : ScriptableObject
 	public string NameKey = string.Empty;
 	public Color NotificationColor = Color.white;
 
-	public abstract AbstractBuff CreateBuff(GameObject gameObject, IBuffStarter buffStarter);
+	public abstract AbstractBuff CreateBuff(GameObject gameObject, IBuffStarter buffStarter = null);
 
 	/// <summary>
 	/// BuffStarter is set before Init so Init can use it; a failed Init destroys the component and

@@ -4,6 +4,8 @@
 /// </summary>
 public class CompleteThunderStormWithMissAchievementHandler : AchievementHandlerBase<CompleteThunderStormWithMissAchievement>
 {
+    private int _missCount;
+
     override public void OnLevelStarted ()
     {
         base.OnLevelStarted ();

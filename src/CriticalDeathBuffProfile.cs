@@ -9,7 +9,7 @@ public class CriticalDeathBuffProfile : BuffProfile
 	public CriticalDeathMapProfile.IntermediateAnimation InermediateAnimation;
 	public Enemy Enemy;
 
-	public override AbstractBuff CreateBuff(GameObject gameObject, IBuffStarter buffStarter)
+	public override AbstractBuff CreateBuff(GameObject gameObject, IBuffStarter buffStarter = null)
 	{
 		return CreateBuff<CriticalDeathBuff>(gameObject, buffStarter);
 	}

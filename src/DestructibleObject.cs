@@ -80,7 +80,7 @@ public class DestructibleObject : DestructibleObjectBase
 
             if (IsOnScreen)
             {
-                SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Props, (int) SoundControllerProfile.PropsSounds.StonBreak_01);
+                SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Props, (int) SoundControllerProfile.PropsSounds.StoneBreak);
                 CombatCamera.Instance.OnShakeEvent(CameraShakerMap.ShakeEvent.PropsFall);
             }
 

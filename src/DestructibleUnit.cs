@@ -77,7 +77,7 @@ public class DestructibleUnit : DestructibleObjectBase
                 : Quaternion.Euler(0f, 180f, 0f);
             FxController.Instance.StartEffect(prefab, null, transform.position, rotation, FxController.EffectPriority.DestructibleObjects);
         }
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffsSounds.DestrObjIceExplode);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, (int) SoundControllerProfile.BuffSounds.FrostRayBreak);
 
         CallDestroy();
     }

@@ -43,7 +43,7 @@ public class DonateDialog : MonoBehaviour
                                                  {
                                                      // Failed or missing results end quietly without a
                                                      // message.
-                                                     if (res == null || res.PurchaseResult != BillingResult.Ok)
+                                                     if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete)
                                                      {
                                                          return;
                                                      }
@@ -57,14 +57,14 @@ public class DonateDialog : MonoBehaviour
         // steps report Ok.
         BillingController.Instance.Purchase(type, (purchaseRes) =>
                                       {
-                                          if (purchaseRes == null || purchaseRes.PurchaseResult != BillingResult.Ok)
+                                          if (purchaseRes == null || purchaseRes.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete)
                                           {
                                               return;
                                           }
 
                                           BillingController.Instance.ConsumeProduct(type, (res) =>
                                           {
-                                              if (res == null || res.PurchaseResult != BillingResult.Ok)
+                                              if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete)
                                               {
                                                   return;
                                               }

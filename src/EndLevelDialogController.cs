@@ -46,7 +46,7 @@ public class EndLevelDialogController : MonoBehaviour
     {
         if (_sound == null)
         {
-            _sound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.EndLevelDialog);
+            _sound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.WonLevel);
         }
     }
 

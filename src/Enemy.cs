@@ -729,7 +729,7 @@ public class Enemy : Unit, IInteractiveObject
 			}
 		}
 		IEnumerable<Projectile> projectiles = from x in Global.Instance.AllInteractiveObjects.OfType<Projectile>()
-		where x.Team != Projectile.ProjectileTeam.Enemy && x.FlightSide == this.Orientation
+		where x.Team != Unit.Team.Enemy && x.FlightSide == this.Orientation
 		select x;
 		if (projectiles.Any((Projectile x) => Mathf.Abs(imaginaryProjectilePos - x.Pos.x) - projectileColliderRadius - x.ColliderRadius - this.Profile.CommonProfile.OldShooterDistanceBetweenProjectiles <= 0f))
 		{
@@ -824,7 +824,7 @@ public class Enemy : Unit, IInteractiveObject
 		if (result)
 		{
 			this.Character.CurrentScoring.OnProjectileUsed(projectile);
-			TweenerStateManager.Instance.StartTweeners((damageDealer.Orientation != UnitBase.Side.Left) ? TweenerStateManager.TweenGroup.MissRight : TweenerStateManager.TweenGroup.MissLeft, false, false, null);
+			TweenerStateManager.Instance.StartTweeners((damageDealer.Orientation != UnitBase.Side.Left) ? TweenerStateManager.TweenGroup.RightHit : TweenerStateManager.TweenGroup.LeftHit, false, false, null);
 		}
 		// An action that waits for a hurt moves on to the next action only after this hit. The
 		// index is clamped because it may already be past the end.
@@ -851,7 +851,7 @@ public class Enemy : Unit, IInteractiveObject
 	public override void Block(Unit opponent)
 	{
 		base.Block(opponent);
-		TweenerStateManager.Instance.StartTweeners((opponent.Orientation != UnitBase.Side.Left) ? TweenerStateManager.TweenGroup.MissRight : TweenerStateManager.TweenGroup.MissLeft, false, false, null);
+		TweenerStateManager.Instance.StartTweeners((opponent.Orientation != UnitBase.Side.Left) ? TweenerStateManager.TweenGroup.RightHit : TweenerStateManager.TweenGroup.LeftHit, false, false, null);
 		IInteractiveObject nearObject = opponent.FindFirstNearEnemyObject();
 		if (nearObject != null)
 		{
@@ -1347,11 +1347,11 @@ public class Enemy : Unit, IInteractiveObject
 		// three hits.
 		for (int i = this.CurrentActionIdx; i < this.Actions.Count; i++)
 		{
-			mainCharacter.CurrentScoring.OnHitSuccess(new Scoring.HitType?((this.CurrentWeapon != null) ? Scoring.HitType.Weapon : Scoring.HitType.Hand), default(bool?), default(Weapon.WeaponType?));
+			mainCharacter.CurrentScoring.OnHitSuccess(new Scoring.HitType?((this.CurrentWeapon != null) ? Scoring.HitType.MeleeWeapon : Scoring.HitType.Unarmed), default(bool?), default(Weapon.WeaponType?));
 		}
 	}
 
-	public void InstantKill(Scoring.HitType? hitType, bool flawless)
+	public void InstantKill(Scoring.HitType? hitType, bool flawless = true)
 	{
 		for (int i = this.CurrentActionIdx; i < this.Actions.Count; i++)
 		{
@@ -1406,8 +1406,8 @@ public class Enemy : Unit, IInteractiveObject
 
 	public override void Flip(Unit opponent, Unit.FlipState flipState)
 	{
-		// The blend time is used only for left and top flips.
-		this.FlipBlendTimer = ((flipState != Unit.FlipState.Left && flipState != Unit.FlipState.Top) ? 0f : this.Profile.CommonProfile.FlipBlendDuration);
+		// The blend time is used only for bottom and top flips.
+		this.FlipBlendTimer = ((flipState != Unit.FlipState.Bottom && flipState != Unit.FlipState.Top) ? 0f : this.Profile.CommonProfile.FlipBlendDuration);
 		TimeWarpContoller.Instance.StartTimeWarp(TimeWarp.WarpType.EnemyFlip, false, false);
 		base.Flip(opponent, flipState);
 		// The enemy behind loses its link to this one. A warp starts if that enemy will reach the

@@ -140,8 +140,8 @@ public class FlamingStrikeBuff : BuffBase<FlamingStrikeBuffProfile>, IInteractiv
 
         _stop = true;
         Character.OnFxEvent(Character.Orientation == UnitBase.Side.Right
-            ? FxEventMapProfile.FxEvent.FlamingStrikeShootRight
-            : FxEventMapProfile.FxEvent.FlamingStrikeShootLeft);
+            ? FxEventMapProfile.FxEvent.FlamingStrikeTrailRight
+            : FxEventMapProfile.FxEvent.FlamingStrikeTrailLeft);
 
         Character.OnFxEvent(FxEventMapProfile.FxEvent.FlameHit, true);
         enemy.RemoveAllWeapons();

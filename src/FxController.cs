@@ -156,7 +156,7 @@ public class FxController : MonoBehaviour
     /// <summary>
     /// Создает Fx
     /// </summary>
-    public ParticleSystemContainer StartEffect(GameObject prefab, ISceneObject parentObject, EffectPriority priority = EffectPriority.Normal)
+    public ParticleSystemContainer StartEffect(GameObject prefab, ISceneObject parentObject = null, EffectPriority priority = EffectPriority.Normal)
     {
         return StartEffect(prefab, parentObject, null, null, priority);
     }
@@ -180,7 +180,7 @@ public class FxController : MonoBehaviour
     /// <summary>
     /// Создает Fx и связывает с трансформом
     /// </summary>
-    public ParticleSystemContainer StartEffect(GameObject prefab, Transform parentTransform, ISceneObject parentObject)
+    public ParticleSystemContainer StartEffect(GameObject prefab, Transform parentTransform, ISceneObject parentObject = null)
     {
         ParticleSystemContainer particleSystemContainer = StartEffect(prefab, parentObject);
         if (particleSystemContainer == null)
@@ -194,7 +194,7 @@ public class FxController : MonoBehaviour
     /// <summary>
     /// Создает Fx и связывает с трансформом
     /// </summary>
-    public ParticleSystemContainer StartEffect(FxMap.EffectAndTransformInfo effectInfo, ISceneObject parentObject)
+    public ParticleSystemContainer StartEffect(FxMap.EffectAndTransformInfo effectInfo, ISceneObject parentObject = null)
     {
         ParticleSystemContainer particleSystemContainer = StartEffect(effectInfo.EffectPrefab, parentObject);
         if (particleSystemContainer == null)
@@ -534,7 +534,7 @@ public class FxController : MonoBehaviour
             Global gl = Global.Instance;
             float factor = 1.0f;
 
-            if (WarpTarget == TimeWarp.WarpTarget.ParticleSystem)
+            if (WarpTarget == TimeWarp.WarpTarget.Effects)
                 factor = TimeWarpContoller.Instance.ParticleSystemTimeWarpFactor;
             if (WarpTarget == TimeWarp.WarpTarget.Character)
                 factor = TimeWarpContoller.Instance.CharacterTimeWarpFactor;

@@ -65,7 +65,7 @@ public static class GameObjectUtility
         }
     }
 
-    public static T FindFirstComponent<T>(Transform parent) where T: Component
+    public static T FindFirstComponent<T>(this Transform parent) where T: Component
     {
         return parent.GetComponentsInChildren<T>(true).FirstOrDefault();
     }
@@ -129,7 +129,7 @@ public static class GameObjectUtility
         }
     }
 
-    public static void SetRendererLayerRecursive(GameObject go, int layer)
+    public static void SetRendererLayerRecursive(this GameObject go, int layer)
     {
         foreach (Renderer r in go.GetComponentsInChildren<Renderer>(true))
         {
@@ -155,7 +155,7 @@ public static class GameObjectUtility
         }
     }
 
-    public static void UseCallback<T>(Action<T> callback, T param)
+    public static void UseCallback<T>(this Action<T> callback, T param)
     {
         if (callback == null)
             return;

@@ -116,7 +116,7 @@ public class GameProgress
 			loadCompleteAction.Invoke(true);
 	}
 
-	public void SaveProgress(Action<bool> saveCompleteAction)
+	public void SaveProgress(Action<bool> saveCompleteAction = null)
 	{
 		IPlayerProfile curPlayer = SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer;
 		// The current profile saves its own data before the progress file is written.

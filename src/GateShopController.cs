@@ -76,7 +76,7 @@ public class GateShopController : MonoBehaviour
         {
             BillingController.Instance.ConsumeProduct(_gate.ProductType, (res) =>
             {
-                if (res != null && res.PurchaseResult == BillingResult.Ok)
+                if (res != null && res.PurchaseResult == PurchaseResultBase.PurchaseResultType.Complete)
                 {
                     Open();
                     _isPurchaseDone = true;
@@ -88,11 +88,11 @@ public class GateShopController : MonoBehaviour
         // The gate opens only after both purchase and consume report Ok.
         BillingController.Instance.Purchase(_gate.ProductType, (res) =>
         {
-            if (res.PurchaseResult != BillingResult.Ok) return;
+            if (res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) return;
 
             BillingController.Instance.ConsumeProduct(_gate.ProductType, (res1) =>
                                                                          {
-                                                                             if (res1 != null && res1.PurchaseResult == BillingResult.Ok)
+                                                                             if (res1 != null && res1.PurchaseResult == PurchaseResultBase.PurchaseResultType.Complete)
                                                                              {
                                                                                  Open();
                                                                                  _isPurchaseDone = true;

@@ -143,7 +143,7 @@ public class GiftController : MonoBehaviour
         });
     }
 
-    public void MarkNonWarnedGifts(Action<bool> result)
+    public void MarkNonWarnedGifts(Action<bool> result = null)
     {
         var player = SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer;
         if (player == null || player.InternalNetworkId == 0)

@@ -208,7 +208,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
         SoundController.Instance.MusicPaused = false;
         SoundController.Instance.SetMusic(CurrentLevel.Music);
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.SoundUi.Load);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.LevelStart);
     }
 
     /// <summary>
@@ -393,7 +393,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
         CombatSceneGuiMap.Instance.ShowFailDialog();
 
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.SoundUi.GameOver);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.LostLevel);
     }
 
 
@@ -491,7 +491,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
         AchievementController.Instance.OnLevelStarted();
 
         SoundController.Instance.SetMusic(CurrentLevel.Music, true);
-        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.SoundUi.Load);
+        SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Gui, (int) SoundControllerProfile.GuiSounds.LevelStart);
 
 
         MaterialController2.Instance.StopEvent(this);
@@ -790,13 +790,13 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
     {
         var combatCameras = FindObjectsOfType<CombatCamera>();
 
-        var mode = IsBossFight ? CombatCamera.CameraMode.Boss : CombatCamera.CameraMode.Common;
+        var mode = IsBossFight ? CombatCamera.CameraMode.BossFight : CombatCamera.CameraMode.Combat;
 
         foreach (var combatCamera in combatCameras)
         {
-            // Switching to Boss mode always applies. Switching back to Common leaves cameras in
+            // Switching to BossFight always applies. Switching back to Combat leaves cameras in
             // Custom mode untouched.
-            if (mode != CombatCamera.CameraMode.Common || (combatCamera.CurrentMode != CombatCamera.CameraMode.Custom))
+            if (mode != CombatCamera.CameraMode.Combat || (combatCamera.CurrentMode != CombatCamera.CameraMode.Custom))
             {
                 combatCamera.CurrentMode = mode;
             }

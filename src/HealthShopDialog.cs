@@ -241,7 +241,7 @@ public class HealthShopDialog : MonoBehaviour
             BillingController.Instance.ConsumeProduct(type,
                 purchaseRes =>
                 {
-                    if (purchaseRes == null || purchaseRes.PurchaseResult != PurchaseResult.OK)
+                    if (purchaseRes == null || purchaseRes.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete)
                         return;
 
                     AddExtraAmulets(extraAmuletsCount, infinity, spriteName);
@@ -253,13 +253,13 @@ public class HealthShopDialog : MonoBehaviour
             BillingController.Instance.Purchase(type,
                 purchaseRes =>
                 {
-                    if (purchaseRes == null || purchaseRes.PurchaseResult != PurchaseResult.OK)
+                    if (purchaseRes == null || purchaseRes.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete)
                         return;
 
                     BillingController.Instance.ConsumeProduct(type,
                         res =>
                         {
-                            if (res == null || res.PurchaseResult != PurchaseResult.OK)
+                            if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete)
                                 return;
 
                             AddExtraAmulets(extraAmuletsCount, infinity, spriteName);

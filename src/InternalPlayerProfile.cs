@@ -93,7 +93,7 @@ public class InternalPlayerProfile : IPlayerProfile
 
   public SocialNetworkManager.NetworkType NetworkType
   {
-    get { return ParentSocialNetwork == null ? SocialNetworkManager.NetworkType.FaceBook : ParentSocialNetwork.NetworkType; }
+    get { return ParentSocialNetwork == null ? SocialNetworkManager.NetworkType.Facebook : ParentSocialNetwork.NetworkType; }
   }
 
   public int Score

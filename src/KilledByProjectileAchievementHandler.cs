@@ -22,7 +22,7 @@ public class KilledByProjectileAchievementHandler : AchievementHandlerBase<Kille
     {
         base.OnEnemyKilled (killer, opponent, projectile);
         // Only the player's own projectiles count.
-        if (projectile == null || projectile.Team != Teams.Player)
+        if (projectile == null || projectile.Team != Unit.Team.Character)
             return;
 
         var killCount = _killMap.ContainsKey (projectile) ? _killMap [projectile] : 0;
@@ -42,7 +42,7 @@ public class KilledByProjectileAchievementHandler : AchievementHandlerBase<Kille
     override public void OnInteractiveObjectDestoyed (IInteractiveObject interactiveObject)
     {
         var projectile = interactiveObject as Projectile;
-        if (projectile == null || projectile.Team != Teams.Player)
+        if (projectile == null || projectile.Team != Unit.Team.Character)
             return;
 
         if (!_killMap.ContainsKey (projectile))

@@ -563,7 +563,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             return;
         }
         UnitBase.Side orientationTo = GetOrientationTo(sceneObject);
-        ComboController.Instance.Iterate((orientationTo == UnitBase.Side.Left) ? ComboProfile.ComboAction.ActionType.Left : ComboProfile.ComboAction.ActionType.Right);
+        ComboController.Instance.Iterate((orientationTo == UnitBase.Side.Left) ? ComboProfile.ComboAction.ActionType.LeftHit : ComboProfile.ComboAction.ActionType.RightHit);
     }
 
     private void CheckNextBuff(ISceneObject sceneObject)
@@ -956,15 +956,15 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
                 {
                     Event = FxEventMapProfile.FxEvent.None
                 } : CurrentWeapon.Exchanger.GetRandomSpecialIdle();
-                UnitAnimator.SetInteger(Unit.MainAnimationStateNameHash, num);
-                UnitAnimator.SetInteger(Unit.StateTypeNameHash, (int)specialIdle.Type);
+                UnitAnimator.SetInteger(MainAnimationStateNameHash, num);
+                UnitAnimator.SetInteger(StateTypeNameHash, (int)specialIdle.Type);
                 this._specialIdleParticles = this.OnFxEvent(specialIdle.Event, true);
                 this._specialIdleSet = true;
             }
             else
             {
-                UnitAnimator.SetInteger(Unit.MainAnimationStateNameHash, num);
-                UnitAnimator.SetInteger(Unit.StateTypeNameHash, 0);
+                UnitAnimator.SetInteger(MainAnimationStateNameHash, num);
+                UnitAnimator.SetInteger(StateTypeNameHash, 0);
                 // After a special idle ends the next one waits MinSpecialIdleInterval; otherwise
                 // the check repeats after 0.1 seconds.
                 this._specialIdleRefreshTimer = (((!flag || !this._specialIdleSet) ? 0.1f : this.Profile.MinSpecialIdleInterval));
@@ -1141,7 +1141,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.EnemyCounter, false, false, null);
             if (damageDealer != null && !damageDealer.IsDestroyed)
             {
-                TweenerStateManager.Instance.StartTweeners((Pos.x - damageDealer.Pos.x >= 0f) ? TweenerStateManager.TweenGroup.HurtBack : TweenerStateManager.TweenGroup.HurtForward, false, false, null);
+                TweenerStateManager.Instance.StartTweeners((Pos.x - damageDealer.Pos.x >= 0f) ? TweenerStateManager.TweenGroup.PlayerHurtLeft : TweenerStateManager.TweenGroup.PlayerHurtRight, false, false, null);
             }
             if (HurtEvent != null)
             {
@@ -1441,7 +1441,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         {
             return flag;
         }
-        CurrentScoring.OnHitSuccess((currentWeapon == null) ? Scoring.HitType.Hand : Scoring.HitType.Weapon, null, null);
+        CurrentScoring.OnHitSuccess((currentWeapon == null) ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon, null, null);
         return flag;
     }
 
@@ -1647,7 +1647,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
     public override IEnumerable<T> FindUnitsInRange<T>()
     {
         IEnumerable<T> enumerable = from x in UnityEngine.Object.FindObjectsOfType<T>()
-                                    where IsUnitInHitRange<T>(x)
+                                    where IsInRange(x)
                                     select x;
         return enumerable;
     }

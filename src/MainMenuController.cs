@@ -661,7 +661,7 @@ public class MainMenuController : MonoBehaviour
         return tmpDialog;
     }
 
-    public void HideDialog(bool backButtonUsed, GameObject hidingPrefab = null)
+    public void HideDialog(bool backButtonUsed = false, GameObject hidingPrefab = null)
     {
         var dialog = hidingPrefab == null ? null : Dialogs.FirstOrDefault(d => d.Prefab == hidingPrefab);
         AdController.HideBanner();

@@ -365,7 +365,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
 
         if (ownerUnit != null)
         {
-            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, (int)(ownerUnit.IsBoss ? SoundControllerProfile.DamageSounds.Big : SoundControllerProfile.DamageSounds.Enemy));
+            SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, (int)(ownerUnit.IsBoss ? SoundControllerProfile.DamageSounds.DeathSubboss : SoundControllerProfile.DamageSounds.Death));
         }
 
         bool destroyWeapon = true;
@@ -562,7 +562,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
     /// Turns an existing object into a projectile; owner equal to the character makes it a
     /// character projectile. Returns null on any null input.
     /// </summary>
-    public static Projectile ThrowAsProjectile(ProjectileProfile projectileProfile, GameObject projectileGo, UnitBase owner, WeaponProfile parentWeapon)
+    public static Projectile ThrowAsProjectile(ProjectileProfile projectileProfile, GameObject projectileGo, UnitBase owner, WeaponProfile parentWeapon = null)
     {
         if (projectileProfile == null || owner == null || projectileGo == null)
         {
@@ -657,7 +657,7 @@ public class Projectile : WeaponBase<ProjectileProfile>
     /// <summary>
     /// Scores the hit once, then kills with scoring locked so the kill is not scored again.
     /// </summary>
-    public void InstantKill(Scoring.HitType? hitType, bool flawless)
+    public void InstantKill(Scoring.HitType? hitType, bool flawless = true)
     {
         Scoring.Instance.OnHitSuccess(hitType, flawless);
         

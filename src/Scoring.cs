@@ -96,7 +96,7 @@ public class Scoring : MonoBehaviour
         if (_lastBossEnemy == sceneObject)
             return _subBossFlawless;
 
-        return _character.GetOrientationTo(sceneObject) == EntityOrientation.Left ? CombatSceneGuiMap.Instance.IsLeftFlawlessActive
+        return _character.GetOrientationTo(sceneObject) == UnitBase.Side.Left ? CombatSceneGuiMap.Instance.IsLeftFlawlessActive
         : CombatSceneGuiMap.Instance.IsRightFlawlessActive;
     }
 

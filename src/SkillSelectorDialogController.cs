@@ -230,7 +230,7 @@ public class SkillSelectorDialogController : MonoBehaviour {
         var validProducts = BillingController.Instance.NonValidatetProducts;
         if (validProducts != null && validProducts.Any(x => x.ProductType == BillingController.ProductType.SkillSlot4)) {
             BillingController.Instance.ConsumeProduct(BillingController.ProductType.SkillSlot4, res => {
-                if (res == null || res.PurchaseResult != PurchaseResult.Success) {
+                if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) {
                     // err
                 } else {
                     player.AddExternalSkillSlot(result => {
@@ -247,11 +247,11 @@ public class SkillSelectorDialogController : MonoBehaviour {
             BillingController.Instance.Purchase(BillingController.ProductType.SkillSlot4, res => {
                 // A new purchase is consumed right away, so the slot product can be bought again
                 // for slot 5.
-                if (res == null || res.PurchaseResult != PurchaseResult.Success) {
+                if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) {
                     // err
                 } else {
                     BillingController.Instance.ConsumeProduct(BillingController.ProductType.SkillSlot4, res2 => {
-                        if (res2 == null || res2.PurchaseResult != PurchaseResult.Success) {
+                        if (res2 == null || res2.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) {
                             // err
                         } else {
                             player.AddExternalSkillSlot(result => {
@@ -285,7 +285,7 @@ public class SkillSelectorDialogController : MonoBehaviour {
         var validProducts = BillingController.Instance.NonValidatetProducts;
         if (validProducts != null && validProducts.Any(x => x.ProductType == BillingController.ProductType.SkillSlot5)) {
             BillingController.Instance.ConsumeProduct(BillingController.ProductType.SkillSlot5, res => {
-                if (res == null || res.PurchaseResult != PurchaseResult.Success) {
+                if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) {
                     // err
                 } else {
                     player.AddExternalSkillSlot(result => {
@@ -300,11 +300,11 @@ public class SkillSelectorDialogController : MonoBehaviour {
         } else {
             // new purchase
             BillingController.Instance.Purchase(BillingController.ProductType.SkillSlot5, res => {
-                if (res == null || res.PurchaseResult != PurchaseResult.Success) {
+                if (res == null || res.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) {
                     // err
                 } else {
                     BillingController.Instance.ConsumeProduct(BillingController.ProductType.SkillSlot5, res2 => {
-                        if (res2 == null || res2.PurchaseResult != PurchaseResult.Success) {
+                        if (res2 == null || res2.PurchaseResult != PurchaseResultBase.PurchaseResultType.Complete) {
                             // err
                         } else {
                             player.AddExternalSkillSlot(result => {

@@ -510,7 +510,7 @@ public class SocialNetworkManager
         PlayerPrefs.Save();
     }
 
-    public void OnNetworkStateChanged(NetworkType networkType, NetworkState networkState, Action<SocilaNetworkCallbackParams> callback)
+    public void OnNetworkStateChanged(NetworkType networkType, NetworkState networkState, Action<SocilaNetworkCallbackParams> callback = null)
     {
         Debug.Log("~~~ OnNetworkStateChanged(" + networkType + ", " + networkState + ")");
 

@@ -133,7 +133,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
             _isThunderEnabled = value;
             MaterialController2.Instance.CurrentSceneMode = IsThunderEnabled
                 ? CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.ThunderstormDark
-                : CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.NormalDark;
+                : CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.ThunderstormDark;
         }
     }
 

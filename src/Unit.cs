@@ -161,6 +161,19 @@ public abstract class Unit : UnitBase, ISceneObject
 		IntermediateAnimation
 	}
 
+	/// <summary>
+	/// The main states a weapon exchanges animations for, by their MainAnimationState values.
+	/// </summary>
+	public enum MotionState
+	{
+		Idle = (int)MainAnimationState.Idle,
+		Hit = (int)MainAnimationState.Hit,
+		ReadyForBlock = (int)MainAnimationState.Block,
+		RunForward = (int)MainAnimationState.Walk,
+		Hurted = (int)MainAnimationState.Hurt,
+		RunBack = (int)MainAnimationState.StepBack
+	}
+
 	public enum HitType
 	{
 		pose01_hit_top_01,			//  0
@@ -612,7 +625,7 @@ public abstract class Unit : UnitBase, ISceneObject
 		if (materialHandler2 == null)
 		{
 			materialHandler2 = base.gameObject.AddComponent<MaterialHandler2>();
-			materialHandler2.ObjectType = ((this is MainCharacter) ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.MainCharacter : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.Enemy);
+			materialHandler2.ObjectType = ((this is MainCharacter) ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.Character : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.Enemy);
 		}
 		this.UnitAnimator = base.GetComponent<Animator>();
 		this.FindWeaponAttachPoints();

@@ -107,7 +107,7 @@ public class WarmingController : MonoBehaviour
 		_timer = Profile.Duration;
 		CombatSceneGuiMap.Instance.StartWarmingGui(
             GameTuturialController.Instance == null
-			? WarmingGUI.ShownParts.Both : WarmingGUI.ShownParts.Right, true);
+			? WarmingGUI.ShownParts.All : WarmingGUI.ShownParts.ModeNameOnly, true);
 
 		// Picks one entry of the duration map at random; the Any() check above keeps the modulo
 		// from dividing by zero.

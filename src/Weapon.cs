@@ -260,7 +260,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         // Only the hero's non-projectile weapons run on a timer; everything else counts hits.
         UseTimer = Owner is MainCharacter && !IsShotsProjectiles;
         InfinityHits = Global.Instance.CurrentGameMode is WeaponMode;
-        Team = unit == Global.Instance.Character ? Unit.Team.Hero : Unit.Team.Enemy;
+        Team = unit == Global.Instance.Character ? Unit.Team.Character : Unit.Team.Enemy;
         if (unit == Global.Instance.Character)
         {
             CombatSceneGuiMap.Instance.SetFlawlessTimer();
@@ -308,7 +308,7 @@ public class Weapon : WeaponBase<WeaponProfile>
         return SpawnWeapon(weaponProfile, owner, owner.transform.position, Quaternion.identity, putInHand);
     }
 
-    public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Unit owner, Vector3 startPos, Quaternion rotation, bool putInHand)
+    public static Weapon SpawnWeapon(WeaponProfile weaponProfile, Unit owner, Vector3 startPos, Quaternion rotation, bool putInHand = false)
     {
         if (weaponProfile == null)
         {
@@ -486,7 +486,7 @@ public class Weapon : WeaponBase<WeaponProfile>
 
         // Hero weapons use the hero cache; others, or a hero with no hero exchanger, use the
         // general one.
-        if (Team == Unit.Team.Hero && animationExchanger != null)
+        if (Team == Unit.Team.Character && animationExchanger != null)
         {
             if (!CharacterExchangeMap.ContainsKey(animationExchanger))
             {

@@ -25,7 +25,7 @@ public abstract class WeaponBase<T> : MonoBehaviour, IInteractiveObject, ISceneO
             var matHandler = gameObject.GetComponent<MaterialHandler2>();
             if (matHandler != null)
             {
-                matHandler.ObjectType = Team == Unit.Team.Hero ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.AllyWeapon : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.EnemyWeapon;
+                matHandler.ObjectType = Team == Unit.Team.Character ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.CharacterWeapon : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.Weapon;
             }
         }
     }
@@ -125,7 +125,7 @@ public abstract class WeaponBase<T> : MonoBehaviour, IInteractiveObject, ISceneO
     {
         ObjectId = Guid.NewGuid();
         var matHandler = gameObject.AddComponent<MaterialHandler2>();
-        matHandler.ObjectType = Team == Unit.Team.Hero ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.AllyWeapon : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.EnemyWeapon;
+        matHandler.ObjectType = Team == Unit.Team.Character ? CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.CharacterWeapon : CommonMaterialPropertiesMap.TargetTypeMap.TargetObjectType.Weapon;
 
         // Measured once at Start at the weapon's depth, so later depth changes are not reflected.
         _screenHalfDist = CombatCamera.Instance.GetScreenWidth(transform.position.z) / 2;

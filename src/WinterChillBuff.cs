@@ -60,7 +60,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
         this.Character.SetAnimation(Unit.MainAnimationState.Buff, 2, true);
         this.Character.LockAnimationChange = true;
         InteractiveObjectListener.AddInteractiveObjectListener((IInteractiveObjectListener)this);
-        TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOn, false, false, (System.Action)null);
+        TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOn, false, false, null);
         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 16);
     }
 
@@ -140,7 +140,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
         InteractiveObjectListener.RemoveInteractiveObjectListener((IInteractiveObjectListener)this);
         this.UnfreezeEnemies();
         this.StopFx();
-        TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOff, false, false, (System.Action)null);
+        TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOff, false, false, null);
     }
 
     public override void Update()

@@ -467,7 +467,7 @@ public static class XmlRpcHandler
 	}
 
 	public static void SendRequest(IXmlRpcRequest request
-	                               , Action<RequestResponseInfo> callback)
+	                               , Action<RequestResponseInfo> callback = null)
 	{
 		XmlRpcWWWWrapper.SendRequest(request, callback);
 	}

@@ -91,7 +91,7 @@ public class XmlRpcWWWWrapper : MonoBehaviour
 			
 			// Called on every completed request, including network failures, so callers must check
 			// ErrorMessage and Response.
-			Callback(requestResponsePair);
+			Callback.UseCallback(requestResponsePair);
 		}
 
 		// Runs after the callback, so the callback must not rely on this object staying alive

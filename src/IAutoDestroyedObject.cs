@@ -1,0 +1,6 @@
+/// <summary>
+/// Scene object that is removed with the interactive objects; it is sent "CallDestroy" first.
+/// </summary>
+public interface IAutoDestroyedObject
+{
+}
