@@ -12,10 +12,20 @@ namespace UnityEngine
     private string _name;
     internal bool destroyed;
 
+    /// <summary>A component's name is its GameObject's.</summary>
     public string name
     {
-      get { return _name ?? string.Empty; }
-      set { _name = value; }
+      get
+      {
+        var c = this as Component;
+        return c != null && c.gameObject != null ? c.gameObject.name : _name ?? string.Empty;
+      }
+      set
+      {
+        var c = this as Component;
+        if (c != null && c.gameObject != null) c.gameObject.name = value;
+        else _name = value;
+      }
     }
 
     public override string ToString()

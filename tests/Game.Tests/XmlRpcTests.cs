@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
@@ -16,6 +17,19 @@ public class XmlRpcTests : IDisposable
   public void Dispose()
   {
     _server.Stop();
+  }
+
+  [Fact]
+  public void TheServerSelfCheckRunsWithoutAnException()
+  {
+    var log = new List<string>();
+    Engine.Output = log.Add;
+    new GameObject("SelfCheck").AddComponent<XmlRpcUnitTests>();
+    for (var i = 0; i < 10; i++) Engine.RunFrame();
+    Engine.Output = Console.WriteLine;
+
+    Assert.Contains("Unit tests complete!", log);
+    Assert.DoesNotContain(log, line => line.Contains("Exception"));
   }
 
   [Fact]
