@@ -66,9 +66,21 @@ namespace UnityEngine
     public Vector3 center;
     public Vector3 size = Vector3.one;
 
+    /// <summary>The world-space box around the (rotated, scaled) local box.</summary>
     public Bounds bounds
     {
-      get { return new Bounds(transform.position + center, Vector3.Scale(size, transform.lossyScale)); }
+      get
+      {
+        Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
+        for (var i = 0; i < 8; i++)
+        {
+          var corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
+          var p = transform.TransformPoint(center + Vector3.Scale(corner, size));
+          min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
+          max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
+        }
+        return new Bounds((min + max) / 2f, max - min);
+      }
     }
   }
 

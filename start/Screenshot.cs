@@ -1,0 +1,23 @@
+// The start's `screen` command: the active dialogs and the text of every visible label.
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class Screenshot
+{
+  public static void Print()
+  {
+    Console.WriteLine("[screen] scene " + Application.loadedLevelName);
+    if (MainMenuController.Instance != null)
+      Console.WriteLine("[screen] dialogs: " + string.Join(", ", MainMenuController.Instance.Dialogs.Reverse().Where(d => d.Dialog != null).Select(d => d.Dialog.name)));
+    foreach (var label in Object.FindObjectsOfType<UILabel>().OrderBy(l => l.GetHashCode()))
+      if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
+        Console.WriteLine("[screen] " + Path(label.transform) + ": " + label.text.Replace("\n", " / "));
+  }
+
+  private static string Path(Transform t)
+  {
+    return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+  }
+}
