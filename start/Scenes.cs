@@ -26,7 +26,6 @@ public static partial class Scenes
   /// <summary>The map: the menus, the level map and its camera, the two UI roots.</summary>
   private static void Map()
   {
-    Prefab("Scenes/Map/MapCamera", null);
     Prefab("Scenes/Map/Map", null);
     Prefab("Scenes/Map/UIRoot2D", null);
     Prefab("Scenes/Map/UIRoot3D", null);

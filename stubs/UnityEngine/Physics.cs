@@ -47,7 +47,8 @@ namespace UnityEngine
   {
     private static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
-    /// <summary>The built-in layers, then the game's own, numbered from 8 in the order first asked.</summary>
+    /// <summary>The built-in layers, then the game's own, numbered from 16 in the order first asked (the game
+    /// uses some layers by number below that: 13, 14).</summary>
     private static readonly System.Collections.Generic.List<string> UserLayers = new System.Collections.Generic.List<string>();
 
     public static int NameToLayer(string layerName)
@@ -55,7 +56,7 @@ namespace UnityEngine
       var i = System.Array.IndexOf(Names, layerName);
       if (i >= 0) return i;
       if (!UserLayers.Contains(layerName)) UserLayers.Add(layerName);
-      return 8 + UserLayers.IndexOf(layerName);
+      return 16 + UserLayers.IndexOf(layerName);
     }
   }
 

@@ -114,7 +114,8 @@ namespace UnityEngine
         var go = new GameObject((string)node["name"] ?? "GameObject", true);
         if (_root == null) _root = go;
         if (parent != null) go.transform.SetParent(parent, false);
-        if (node["layer"] != null) go.layer = (int)node["layer"];
+        if (node["layer"] != null)
+          go.layer = node["layer"].Type == JTokenType.String ? LayerMask.NameToLayer((string)node["layer"]) : (int)node["layer"];
         if (node["tag"] != null) go.tag = (string)node["tag"];
         if (node["active"] != null && !(bool)node["active"]) go.SetActive(false);
         if (node["position"] != null) go.transform.localPosition = (Vector3)Serialization.FromJson(node["position"], typeof(Vector3), null);
