@@ -132,7 +132,7 @@ public class ThunderstormMode : GameModeBase<ThunderstormModeProfile>
 
             _isThunderEnabled = value;
             MaterialController2.Instance.CurrentSceneMode = IsThunderEnabled
-                ? CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.ThunderstormDark
+                ? CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.ThunderstormLight
                 : CommonMaterialPropertiesMap.SceneTypeMap.SceneMode.ThunderstormDark;
         }
     }
