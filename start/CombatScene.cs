@@ -17,5 +17,6 @@ public static partial class Scenes
     new GameObject("ShadowMap").AddComponent<ShadowMap>().ShadowPrefab = Resources.Load<GameObject>("FX/Shadow");
     new GameObject("Floor").AddComponent<Floor>();
     new GameObject("FxPlane").AddComponent<FxPlane>();
+    new GameObject("DebugControls").AddComponent<DebugControls>();
   }
 }
