@@ -96,14 +96,18 @@ public static class Program
     for (var i = 0; i < count && !_quit; i++) Engine.RunFrame();
   }
 
-  /// <summary>The active object named NAME, or at the end of the path A/B/C; the newest one wins.</summary>
+  /// <summary>The active object named NAME, or at the end of the path A/B/C; the newest one wins, or,
+  /// with a suffix #k, the k-th one, oldest first (the clones of one prefab share a name).</summary>
   private static GameObject Find(string path)
   {
-    var parts = path.Split('/');
-    return Object.FindObjectsOfType<Transform>()
+    var hash = path.LastIndexOf('#');
+    var nth = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 0;
+    var parts = (hash > 0 ? path.Substring(0, hash) : path).Split('/');
+    var found = Object.FindObjectsOfType<Transform>()
       .Where(t => Matches(t, parts))
-      .OrderByDescending(t => t.gameObject.GetHashCode())
-      .Select(t => t.gameObject).FirstOrDefault();
+      .OrderBy(t => t.gameObject.GetHashCode())
+      .Select(t => t.gameObject).ToList();
+    return nth > 0 ? found.ElementAtOrDefault(nth - 1) : found.LastOrDefault();
   }
 
   private static bool Matches(Transform t, string[] parts)
