@@ -197,8 +197,7 @@ public class CriticalDeathBuff : BuffBase<CriticalDeathBuffProfile>, IInputListe
     }
 
     /// <summary>
-    /// Stop can run more than once (Update after a touch interrupt), so every step here must
-    /// tolerate a repeat; the enemy checks guard the early exit in Execute.
+    /// The enemy checks guard the early exit in Execute, where no enemy was given.
     /// </summary>
     public override void Stop()
     {
@@ -261,5 +260,6 @@ public class CriticalDeathBuff : BuffBase<CriticalDeathBuffProfile>, IInputListe
         yield return null;
         _isStopped = true;
         Stop();
+        CallDestoy();
     }
 }

@@ -1635,8 +1635,8 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
     public void RemoveAllBuffs()
     {
         _readyBuffList.Clear();
-        // Buffs are stopped by index on the live list; destroying may change its count.
-        for (int i = 0; i < AbstractBuff.ExecutedBuffs.Count; i++)
+        // Stop takes each buff off the live list, so the list is walked from its end.
+        for (int i = AbstractBuff.ExecutedBuffs.Count - 1; i >= 0; i--)
         {
             AbstractBuff abstractBuff = AbstractBuff.ExecutedBuffs[i];
             abstractBuff.Stop();

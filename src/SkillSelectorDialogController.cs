@@ -189,7 +189,7 @@ public class SkillSelectorDialogController : MonoBehaviour {
 
                 // The highlight is cleared after it is used, so only the first matching skill is
                 // marked and a rebuild does not mark it again.
-                if (this._highlightedSkillNameKey == skill.NameKey) {
+                if (this._highlightedSkillNameKey == skill.name) {
                     NGUITools.AddChild(skillGameObject, SkillHighlightEffect);
                     // The tutorial is wired only if StartTutorial ran before this loop; otherwise
                     // the skill is highlighted without the tutorial hook.

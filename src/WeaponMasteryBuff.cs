@@ -19,8 +19,9 @@ public class WeaponMasteryBuff : BuffBase<WeaponMasteryBuffProfile>
 		if (Global.Instance.Character.CurrentWeapon == null || !WeaponTypes.Contains(Global.Instance.Character.CurrentWeapon.CurrentType))
 		{
 			// Switching to an unlisted weapon or dropping it deactivates the buff before the base
-			// update runs.
+			// update runs; the next listed weapon executes it again.
 			IsExecuted = false;
+			ExecutedBuffs.Remove(this);
 		}
 		base.Update();
 	}

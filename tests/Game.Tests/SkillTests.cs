@@ -1,0 +1,73 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class SkillTests
+{
+  // Level 1 won tap by tap (CombatTests); the win opens its skill, Internal Reserves.
+  private static readonly string[] WinLevelOne =
+  {
+    "frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 5.33", "tap right", "wait 2.6", "tap left",
+    "wait 0.3", "tap right", "wait 3", "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.1", "tap left",
+    "wait 2.5", "tap right", "wait 2.2", "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left", "wait 6"
+  };
+
+  // From the map, the level dialog's skill selector: the opened skill is dragged into the first slot.
+  private static readonly string[] ChooseTheSkill =
+  {
+    "frames 12", "click Level1", "click SkillsButton", "frames 2", "drag SkillIcon(Clone)#1 Slot1", "click Close"
+  };
+
+  [Fact]
+  public void TheSelectorsChoiceIsSavedAndShownAgainAfterANewStart()
+  {
+    using (var start = new StartRunner())
+    {
+      start.Run(WinLevelOne);
+      start.Run(ChooseTheSkill);
+      var output = start.Run("frames 12", "click Level1", "click SkillsButton", "frames 2", "click Slot1/SkillIcon(Clone)", "screen");
+
+      Assert.Contains("\"Skill0\": \"internal_reserves\"", File.ReadAllText(Path.Combine(start.SaveFolder, "PlayerPrefs.json")));
+      Assert.Contains("SkillSelector(Clone)/Description/Name: Internal Reserves", output);
+      Assert.DoesNotContain("Exception", output);
+    }
+  }
+
+  [Fact]
+  public void AChosenSkillChargesWithKillsFiresItsBuffAndChargesAgainWhenItEnds()
+  {
+    using (var start = new StartRunner())
+    {
+      start.Run(WinLevelOne);
+      var output = start.Run(ChooseTheSkill.Concat(new[]
+      {
+        "click Play", "wait 3", "tap left", "wait 5.33", "tap right", "screen", "wait 2.6", "tap left", "screen", "wait 0.3",
+        "tap right", "wait 3", "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "screen", "wait 2.1", "screen"
+      }).ToArray());
+
+      var screens = output.Split("> screen");
+      Assert.Contains("Skills/_internal_reserves_container/Image: filled 0.33", screens[1]);
+      Assert.Contains("Skills/_internal_reserves_container/Image: filled 0.67", screens[2]);
+      Assert.Contains("buffs: InternalReservesBuff", screens[3]);
+      Assert.Contains("Notifications/Notification(Clone)/Label: Internal Reserves", screens[3]);
+      Assert.DoesNotContain("buffs:", screens[4]);
+      Assert.Contains("Skills/_internal_reserves_container/Image: filled 0.00", screens[4]);
+      Assert.DoesNotContain("Exception", output);
+    }
+  }
+
+  [Fact]
+  public void ThreeQuickStrikesToOneSideAreAComboThatFiresItsBuff()
+  {
+    using (var start = new StartRunner())
+    {
+      var output = start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 5.33", "tap right",
+        "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3", "tap right", "wait 0.4", "tap right", "wait 0.4",
+        "tap right", "wait 0.2", "screen");
+
+      Assert.Contains("buffs: FlamingStrikeBuff", output);
+      Assert.Contains("Notifications/Notification(Clone)/Label: Flaming Strike", output);
+      Assert.DoesNotContain("Exception", output);
+    }
+  }
+}
