@@ -154,7 +154,8 @@ public class EndLevelDialogController : MonoBehaviour
         {
             NGUITools.Destroy(gridList[i].gameObject);
         }
-        for (int i = 0; i < 20; i++)
+        var levelProgress = InGameData.Instance.GetCurrentLeverAllProgress();
+        for (int i = 0; i < levelProgress.Count; i++)
         {
             var item = NGUITools.AddChild(HiScoreGrid.gameObject, PlayerInfoPrefab);
             var comp = item.GetComponent<PlayerInfoGui>();
@@ -164,8 +165,8 @@ public class EndLevelDialogController : MonoBehaviour
                 return;
             }
             comp.Place = i + 1;
-            comp.Score = Global.Instance.CurrentScore;
-            comp.Name = SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer != null ? SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer.Name : "#Not logged in#";
+            comp.Score = levelProgress[i].Score;
+            comp.Name = levelProgress[i].Player != null ? levelProgress[i].Player.Name : "#Not logged in#";
         }
         HiScoreGrid.Reposition();
     }

@@ -349,7 +349,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
             LiveController.Instance.OnLiveLost();
         }
 
-        StartCoroutine(OnGameOverCoroutine(false));
+        StartCoroutine("OnGameOverCoroutine", false);
 
         MaterialController2.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.CharacterDeath, this, null);
 
@@ -477,8 +477,9 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
                 ? EnemySpawner.Instance.CurrentLevelScenario.EnemySpeedFactor
                 : 1;
         _isGameOverAllowed = false;
-        StopCoroutine(OnGameOverCoroutine(true));
+        StopCoroutine("OnGameOverCoroutine");
         StopCoroutine("EndLevelCoroutine");
+        _isCompleteLevelCalled = false;
         var combatCamera = FindObjectOfType<CombatCamera>();
         if (combatCamera != null)
         {
@@ -976,7 +977,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
         _isCompleteLevelCalled = true;
         EnemySpawner.Instance.Pause = true;
-        StartCoroutine(EndLevelCoroutine(3));
+        StartCoroutine("EndLevelCoroutine", 3f);
         AchievementController.Instance.OnLevelComplete();
         
         InGameData.Analytics.LogEvent("Game state", "Won level", CurrentLevel.name, 0);

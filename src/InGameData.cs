@@ -390,8 +390,8 @@ public class InGameData : MonoBehaviour
 			data.Add(entry);
 		}
 
-		// Ascending by score, so the lowest score comes first.
-		data = data.OrderBy(x => x.Score).ToList();
+		// The highest score comes first.
+		data = data.OrderByDescending(x => x.Score).ToList();
 		return data;
 	}
 

@@ -134,7 +134,7 @@ public class LevelInfoController : MonoBehaviour
         int levelScore, levelEnemiesKilled;
         // GetProgress returning true is what counts as "completed"; it picks which container is
         // shown and which of each label pair gets the values.
-        bool isCompletedLevel = InGameData.Instance.Progress.CurrentPlayerProgress.GetProgress(_levelInfo.LevelName, out levelScore, out levelEnemiesKilled);
+        bool isCompletedLevel = InGameData.Instance.Progress.CurrentPlayerProgress.GetProgress(_levelInfo.name, out levelScore, out levelEnemiesKilled);
 
         NGUITools.SetActive(CompletedLevelInfoContainer, isCompletedLevel);
         NGUITools.SetActive(LastLevelInfoContainer, !isCompletedLevel);

@@ -111,9 +111,7 @@ public class LevelSelector : MonoBehaviour
 
 	public bool IsAvaliable
 	{
-		// The getter always returns true, so every check of IsAvaliable in this class passes and
-		// the stored value is never read back.
-		get { return true; }
+		get { return _isAvaliable; }
 		private set
 		{
 			// Assigning the value also calls Refresh, so each UpdateProgress redraws the marker.
@@ -197,7 +195,7 @@ public class LevelSelector : MonoBehaviour
 		}
 
 		int score, starsCount;
-		var isOpened = InGameData.Instance.GetCurrentPlayerProgress(LevelInfo.LevelName, out score, out starsCount);
+		var isOpened = InGameData.Instance.GetCurrentPlayerProgress(LevelInfo.name, out score, out starsCount);
 		_score = score;
 		_starsCount = starsCount;
 
@@ -367,10 +365,10 @@ public class LevelSelector : MonoBehaviour
 		{
 			var nextLevelSelector = NextLevel.GetComponent<LevelSelector>();
 			if (nextLevelSelector == null || !nextLevelSelector.IsAvaliable)
-				InGameData.Instance.CurrentLevelName = LevelInfo.LevelName;
+				InGameData.Instance.CurrentLevelName = LevelInfo.name;
 		}
 		if (NextLevel == null)
-			InGameData.Instance.CurrentLevelName = LevelInfo.LevelName;
+			InGameData.Instance.CurrentLevelName = LevelInfo.name;
 	}
 
 	private void Update()

@@ -26,10 +26,11 @@ public static partial class Scenes
   /// <summary>The map: the menus, the level map and its camera, the two UI roots.</summary>
   private static void Map()
   {
+    // The menu first: its Start gives the map camera its profile before Map's Start moves that camera.
+    Prefab("Scenes/Map/MainMenu", null);
     Prefab("Scenes/Map/Map", null);
     Prefab("Scenes/Map/UIRoot2D", null);
     Prefab("Scenes/Map/UIRoot3D", null);
-    Prefab("Scenes/Map/MainMenu", null);
   }
 
   private static Camera MainCamera(string name)

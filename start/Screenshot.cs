@@ -14,6 +14,8 @@ public static class Screenshot
     foreach (var label in Object.FindObjectsOfType<UILabel>().OrderBy(l => l.GetHashCode()))
       if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
         Console.WriteLine("[screen] " + Path(label.transform) + ": " + label.text.Replace("\n", " / "));
+    foreach (var selector in Object.FindObjectsOfType<LevelSelector>().OrderBy(s => s.GetHashCode()))
+      Console.WriteLine("[screen] " + selector.name + " stars: " + selector.Stars.Count(s => s.gameObject.activeInHierarchy && s.spriteName == "Star_Full"));
   }
 
   private static string Path(Transform t)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -93,9 +94,20 @@ namespace UnityEngine
       return co;
     }
 
+    /// <summary>Starts the coroutine method of that name, with value as its one argument if it takes one.</summary>
+    public Coroutine StartCoroutine(string methodName, object value = null)
+    {
+      var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+      var co = StartCoroutine((IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value }));
+      if (co != null) co.methodName = methodName;
+      return co;
+    }
+
     public void StopCoroutine(string methodName)
     {
-      // Unity stops only the coroutines started by this name, and the game starts none by name.
+      // Unity stops only the coroutines started by this name.
+      foreach (var co in coroutines.ToArray())
+        if (co.methodName == methodName) co.Stop();
     }
 
     public void StopCoroutine(IEnumerator routine)

@@ -26,6 +26,7 @@ namespace UnityEngine
   {
     private readonly MonoBehaviour _owner;
     internal readonly IEnumerator routine;
+    internal string methodName;
     private object _waitOn;
     private float _until;
     private int _resumeFrame;

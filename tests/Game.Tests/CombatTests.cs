@@ -7,6 +7,7 @@ public class CombatTests
   {
     using (var start = new StartRunner())
     {
+      start.SaveAfterTutorial();
       var output = start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left",
         "wait 5.33", "tap right", "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3",
         "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.1", "tap left",

@@ -7,6 +7,7 @@ public class MapTests
   {
     using (var start = new StartRunner())
     {
+      start.SaveAfterTutorial();
       var output = start.Run("frames 12", "key Escape", "screen", "click No", "click Level1", "screen");
 
       Assert.Contains("StartScreen(Clone)/Play/Label: Play", output);

@@ -34,6 +34,14 @@ public sealed class StartRunner : IDisposable
     }
   }
 
+  /// <summary>Writes the save of a player who has left or finished the tutorial: its progress opens level 1.</summary>
+  public void SaveAfterTutorial()
+  {
+    Directory.CreateDirectory(SaveFolder);
+    File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<PlayerProgress PlayerName=\"Player\" PlayerId=\""
+      + Guid.NewGuid() + "\"><Progress><LevelProgress LevelName=\"Tutorial\" Score=\"0\" Stars=\"0\" /></Progress></PlayerProgress>", "GameProgress"));
+  }
+
   public void Dispose()
   {
     if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
