@@ -79,8 +79,6 @@ public class AndroidBillingController : IPlatformBillingController
         _initCallback = result;
         GoogleIAB.enableLogging(true);
         GoogleIAB.init(Key);
-
-        GameObjectUtility.UseCallback(result, false);
     }
 
     /// <summary>

@@ -510,12 +510,12 @@ public class PlayerProgress
 
 	public int ExtraAmulets
 	{
-		get { return 9988; }
+		get { return _extraAmulets; }
 		set { _extraAmulets = value; }
 	}
 	public bool InfinityLives
 	{
-		get { return true; }
+		get { return _infinityLives; }
 		set { _infinityLives = value; }
 	}
 	public DateTime LastLiveUpdateTime { get; set; }

@@ -339,7 +339,7 @@ public class LiveController : MonoBehaviour
         {
             UpdateAmuletRestoringNotification();
         }
-        else
+        else if (LocalNotificationController.Instance != null)
         {
             LocalNotificationController.Instance.CancelNotification(LocalNotificationController.NotificationType.AmuletRestored);
         }

@@ -10,12 +10,16 @@ namespace UnityEngine
     public static float deltaTime { get; private set; }
     public static float unscaledDeltaTime { get; private set; }
     public static float time { get; private set; }
+    /// <summary>Game time since the start, not scaled (counted in double, so hours of frames keep it exact).</summary>
+    public static float unscaledTime { get { return (float)_unscaledTime; } }
     internal static int frameCount { get; private set; }
+    private static double _unscaledTime;
 
     internal static void Advance()
     {
       frameCount++;
       unscaledDeltaTime = FrameStep;
+      _unscaledTime += FrameStep;
       deltaTime = FrameStep * timeScale;
       time += deltaTime;
     }

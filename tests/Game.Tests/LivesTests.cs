@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class LivesTests
+{
+  [Fact]
+  public void ALostLifeComesBackAfterTenMinutesOfGameTime()
+  {
+    using (var start = new StartRunner())
+    {
+      // The hero dies in level 1 (one life), and the fight left open at the quit costs one more at the next start.
+      start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 60");
+      var output = start.Run("frames 12", "click Play", "frames 2", "screen", "wait 600", "screen");
+
+      var lost = output.IndexOf("Medal/Lives: 3/5", StringComparison.Ordinal);
+      Assert.True(lost >= 0, output);
+      Assert.True(output.IndexOf("Medal/Lives: 4/5", lost, StringComparison.Ordinal) > lost, output);
+    }
+  }
+
+  [Fact]
+  public void APaidPackAddsItsLivesAndTheyAreKept()
+  {
+    using (var start = new StartRunner())
+    {
+      GoogleIABManager.PayNextPurchaseForTest();
+      var output = StartInProcess(start.SaveFolder, "frames 12", "click Play", "click Medal", "frames 2", "click Pack2", "frames 2", "screen");
+      Assert.Contains("[Billing] purchase android.fatal_fight.live_pack_2_managed: paid", output);
+      Assert.Contains("ItemReceived(Clone)/Count/Label: 6", output);
+
+      Assert.Contains("Medal/Extra/Label: 6", start.Run("frames 12", "click Play", "frames 2", "screen"));
+    }
+  }
+
+  /// <summary>The start in this process (so that the test's own call pays the purchase), on its own game server.</summary>
+  private static string StartInProcess(string saveFolder, params string[] commands)
+  {
+    var (input, output) = (Console.In, Console.Out);
+    var log = new StringWriter();
+    Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+    Console.SetIn(new StringReader(string.Join("\n", commands)));
+    Console.SetOut(log);
+    try
+    {
+      Program.Main(new[] { "--data", saveFolder });
+    }
+    finally
+    {
+      Console.SetIn(input);
+      Console.SetOut(output);
+      foreach (var t in Object.FindObjectsOfType<Transform>()) if (t && t.parent == null) Object.DestroyImmediate(t.gameObject);
+    }
+    return log.ToString();
+  }
+}
