@@ -11,6 +11,7 @@ public class LivesTests
   {
     using (var start = new StartRunner())
     {
+      start.SaveAfterTutorial();
       // The hero dies in level 1 (one life), and the fight left open at the quit costs one more at the next start.
       start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 60");
       var output = start.Run("frames 12", "click Play", "frames 2", "screen", "wait 600", "screen");
