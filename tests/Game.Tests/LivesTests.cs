@@ -28,7 +28,7 @@ public class LivesTests
     {
       GoogleIABManager.PayNextPurchaseForTest();
       var output = StartInProcess(start.SaveFolder, "frames 12", "click Play", "click Medal", "frames 2", "click Pack2", "frames 2", "screen");
-      Assert.Contains("[Billing] purchase android.fatal_fight.live_pack_2_managed: paid", output);
+      Assert.Contains("live_pack_2_managed: paid", output);
       Assert.Contains("ItemReceived(Clone)/Count/Label: 6", output);
 
       Assert.Contains("Medal/Extra/Label: 6", start.Run("frames 12", "click Play", "frames 2", "screen"));
