@@ -80,6 +80,7 @@ public class Gate : MonoBehaviour
             {
                 g.Refresh();
             }
+            _startRefreshDone = true;
         }
     }
 

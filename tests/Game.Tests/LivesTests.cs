@@ -1,8 +1,5 @@
 using System;
-using System.IO;
-using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class LivesTests
 {
@@ -28,32 +25,11 @@ public class LivesTests
     using (var start = new StartRunner())
     {
       GoogleIABManager.PayNextPurchaseForTest();
-      var output = StartInProcess(start.SaveFolder, "frames 12", "click Play", "click Medal", "frames 2", "click Pack2", "frames 2", "screen");
+      var output = start.RunInProcess("frames 12", "click Play", "click Medal", "frames 2", "click Pack2", "frames 2", "screen");
       Assert.Contains("live_pack_2_managed: paid", output);
       Assert.Contains("ItemReceived(Clone)/Count/Label: 6", output);
 
       Assert.Contains("Medal/Extra/Label: 6", start.Run("frames 12", "click Play", "frames 2", "screen"));
     }
-  }
-
-  /// <summary>The start in this process (so that the test's own call pays the purchase), on its own game server.</summary>
-  private static string StartInProcess(string saveFolder, params string[] commands)
-  {
-    var (input, output) = (Console.In, Console.Out);
-    var log = new StringWriter();
-    Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-    Console.SetIn(new StringReader(string.Join("\n", commands)));
-    Console.SetOut(log);
-    try
-    {
-      Program.Main(new[] { "--data", saveFolder });
-    }
-    finally
-    {
-      Console.SetIn(input);
-      Console.SetOut(output);
-      foreach (var t in Object.FindObjectsOfType<Transform>()) if (t && t.parent == null) Object.DestroyImmediate(t.gameObject);
-    }
-    return log.ToString();
   }
 }

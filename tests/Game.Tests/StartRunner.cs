@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>Runs the start (`dotnet start.dll`) as its own process on a command script, as a player would.</summary>
 public sealed class StartRunner : IDisposable
@@ -34,12 +37,34 @@ public sealed class StartRunner : IDisposable
     }
   }
 
-  /// <summary>Writes the save of a player who has left or finished the tutorial: its progress opens level 1.</summary>
-  public void SaveAfterTutorial()
+  /// <summary>Writes the save of a player who has left or finished the tutorial (and won the levels named): its progress opens the next level.</summary>
+  public void SaveAfterTutorial(string playerId = null, params string[] levelsWon)
   {
     Directory.CreateDirectory(SaveFolder);
     File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<PlayerProgress PlayerName=\"Player\" PlayerId=\""
-      + Guid.NewGuid() + "\"><Progress><LevelProgress LevelName=\"Tutorial\" Score=\"0\" Stars=\"0\" /></Progress></PlayerProgress>", "GameProgress"));
+      + (playerId ?? Guid.NewGuid().ToString()) + "\"><Progress>" + string.Concat(new[] { "Tutorial" }.Concat(levelsWon)
+        .Select(level => "<LevelProgress LevelName=\"" + level + "\" Score=\"0\" Stars=\"0\" />")) + "</Progress></PlayerProgress>", "GameProgress"));
+  }
+
+  /// <summary>Runs the start in this process (so that a test's own call, such as a paid purchase, reaches it), on its own game server.</summary>
+  public string RunInProcess(params string[] commands)
+  {
+    var (input, output) = (Console.In, Console.Out);
+    var log = new StringWriter();
+    System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+    Console.SetIn(new StringReader(string.Join("\n", commands)));
+    Console.SetOut(log);
+    try
+    {
+      Program.Main(new[] { "--data", SaveFolder });
+    }
+    finally
+    {
+      Console.SetIn(input);
+      Console.SetOut(output);
+      foreach (var t in Object.FindObjectsOfType<Transform>()) if (t && t.parent == null) Object.DestroyImmediate(t.gameObject);
+    }
+    return log.ToString();
   }
 
   public void Dispose()

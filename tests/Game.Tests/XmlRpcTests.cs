@@ -48,7 +48,7 @@ public class XmlRpcTests : IDisposable
   }
 
   /// <summary>Sends through the game's XmlRpcHandler and runs frames until its callback comes.</summary>
-  private static T Send<T>(IXmlRpcRequest request)
+  internal static T Send<T>(IXmlRpcRequest request)
   {
     RequestResponseInfo info = null;
     XmlRpcHandler.SendRequest(request, i => info = i);
