@@ -24,9 +24,8 @@ public class FacebookPlayerProfile : IPlayerProfile
 	public FacebookPlayerProfile(ISocialNetwork parentSocialNetwork, string id, string name, string pictureUrl)
 		: this(parentSocialNetwork)
 	{
-		// -1 marks an id not yet synced with the game server; SyncInternalNetworkId resets it to 0
-		// before asking.
-		InternalNetworkId = -1;
+		// 0 marks an id not yet synced with the game server, as it does after a sync that found none.
+		InternalNetworkId = 0;
 		this.SocialNetworkId = id;
 		Name = name;
 		PictureUrl = pictureUrl;

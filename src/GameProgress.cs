@@ -158,8 +158,10 @@ public class GameProgress
 	private string GetXmlDocument()
 	{
 		XmlDocument document = new XmlDocument();
+		// One root holds every player, as a document has only one.
+		XmlNode root = document.AppendChild(document.CreateElement("GameProgress"));
 		foreach (XmlNode playerProgressNode in PlayersProgress.Select(playerProgress => playerProgress.Value.CreateNode(document)))
-			document.AppendChild(playerProgressNode);
+			root.AppendChild(playerProgressNode);
 
 		StringBuilder sb = new StringBuilder();
 		XmlWriterSettings settings = new XmlWriterSettings
@@ -198,9 +200,10 @@ public class GameProgress
 			Debug.LogError("error in parse load xml" + "\n" + ex);
 			return;
 		}
-		for (int i = 0; i < document.ChildNodes.Count; i++)
+		XmlNode root = document.DocumentElement;
+		for (int i = 0; i < root.ChildNodes.Count; i++)
 		{
-			PlayerProgress parsedPlayerProgress = PlayerProgress.ParseProgress(document.ChildNodes[i]);
+			PlayerProgress parsedPlayerProgress = PlayerProgress.ParseProgress(root.ChildNodes[i]);
 			if (parsedPlayerProgress == null)
 				continue;
 			PlayersProgress[parsedPlayerProgress.PlayerId] = parsedPlayerProgress;

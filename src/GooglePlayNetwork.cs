@@ -94,8 +94,8 @@ public class GooglePlayNetwork : ISocialNetwork
   #region ISocialNetwork Members
 
   /// <summary>
-  /// Raises LoggingIn first, then LoggedIn or LoggedOut when authentication finishes. On an already
-  /// authenticated session no LoggedIn is raised; only the profile is refilled.
+  /// Raises LoggingIn first, then LoggedIn once the profile is filled, or LoggedOut when
+  /// authentication fails. An already authenticated session refills the profile without signing in.
   /// </summary>
   public void Login(Action<SocilaNetworkCallbackParams> callback)
   {
@@ -107,7 +107,8 @@ public class GooglePlayNetwork : ISocialNetwork
     {
       Debug.Log("=== GooglePlayNetwork::IsLoggedIn");
       IsLoggingIn = false;
-      FillPlayerData(callback);
+      FillPlayerData(res => SocialNetworkManager.Instance.OnNetworkStateChanged(SocialNetworkManager.NetworkType.GooglePlay,
+        SocialNetworkManager.NetworkState.LoggedIn, callback));
       return;
     }
 
@@ -121,11 +122,10 @@ public class GooglePlayNetwork : ISocialNetwork
         // Registered only after a successful sign-in, so a forced sign-out from the plugin is
         // reported to the manager as LoggedOut.
         PlayGamesPlatform.Instance.SetEmergercyLoggedOutCallback(OnEmergercyLogout);
-        SocialNetworkManager.Instance.OnNetworkStateChanged(SocialNetworkManager.NetworkType.GooglePlay,
-          SocialNetworkManager.NetworkState.LoggedIn);
-        // The callback is passed on, so on success the caller hears from FillFriends, which ends
-        // the chain, not from Login itself.
-        FillPlayerData(callback);
+        // LoggedIn waits for the profile and friends, so the manager can sync the profile with the
+        // game server before the caller hears back.
+        FillPlayerData(res => SocialNetworkManager.Instance.OnNetworkStateChanged(SocialNetworkManager.NetworkType.GooglePlay,
+          SocialNetworkManager.NetworkState.LoggedIn, callback));
       }
       else
       {

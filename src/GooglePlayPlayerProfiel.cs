@@ -21,8 +21,8 @@ public class GooglePlayPlayerProfiel : IPlayerProfile
   public GooglePlayPlayerProfiel(ISocialNetwork parentSocialNetwork, string id, string name, Texture2D image)
   {
     ParentSocialNetwork = parentSocialNetwork;
-    // -1 means SyncInternalNetworkId has not run; the sync sets 0 before asking the server.
-    InternalNetworkId = -1;
+    // 0 means no server account yet, until SyncInternalNetworkId finds one.
+    InternalNetworkId = 0;
     SocialNetworkId = id;
     Name = name;
     ProfileImage = image;

@@ -46,7 +46,7 @@ public class InternalPlayerProfile : IPlayerProfile
   public InternalPlayerProfile(ISocialNetwork parentSocialNetwork, Guid playerId, string name, int score, int livesCount, int keysCount)
   {
     ParentSocialNetwork = parentSocialNetwork;
-    InternalNetworkId = -1;
+    InternalNetworkId = 0;
     SocialNetworkId = playerId.ToString();
     Name = name;
     Score = score;

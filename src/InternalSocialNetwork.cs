@@ -61,7 +61,7 @@ public class InternalSocialNetwork : ISocialNetwork
 
   public bool IsLoggedIn
   {
-    // A profile that is only loaded has InternalNetworkId -1 or 0 and counts as logged out.
+    // A profile that is only loaded has InternalNetworkId 0 and counts as logged out.
     get { return CurrentPlayer != null && CurrentPlayer.InternalNetworkId > 0; }
   }
 
@@ -142,10 +142,9 @@ public class InternalSocialNetwork : ISocialNetwork
                            };
 
       CurrentPlayer = internalPlayer;
-      // The state raised on success is LoggingIn, not LoggedIn, and IsLoggingIn is never reset on
-      // this path.
+      IsLoggingIn = false;
       SocialNetworkManager.Instance.OnNetworkStateChanged(SocialNetworkManager.NetworkType.InternalNetwork,
-        SocialNetworkManager.NetworkState.LoggingIn, callback);
+        SocialNetworkManager.NetworkState.LoggedIn, callback);
     });
   }
 

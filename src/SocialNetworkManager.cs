@@ -41,8 +41,7 @@ public class SocialNetworkManager
     /// </summary>
     private bool _isProgressReporting = false;
     /// <summary>
-    /// Index of the next request to send; it is set to 1 because ReportProgress sends item 0
-    /// itself.
+    /// Index of the request in flight; ReportProgress sends item 0 itself.
     /// </summary>
     private int _reportingIdx = 0;
     private readonly List<SetLevelProgressRequest> _reportRequests = new List<SetLevelProgressRequest>();
@@ -92,6 +91,10 @@ public class SocialNetworkManager
 
     public void PublishGlobalScore(int score, int lastLevelId, int lives)
     {
+        // The game server keeps the score and last level (SetProgress) and the level scores and
+        // skills (ReportProgress) that a new device downloads.
+        InternalSocialNetworkController.PublishScores(score, lastLevelId, lives, LogError);
+        ReportProgress(LogError);
         if (GooglePlayController.IsLoggedIn)
         {
             GooglePlayController.PublishScores(score, lastLevelId, lives, LogError);
@@ -150,7 +153,7 @@ public class SocialNetworkManager
         }
         
         _isProgressReporting = true;
-        _reportingIdx = 1;
+        _reportingIdx = 0;
         //At least 1 request presents, so it's safe
         XmlRpcHandler.SendRequest(_reportRequests[0],
             info => OnLevelProgressReported(info, playerProgress, callback, cbParams));
@@ -228,8 +231,8 @@ public class SocialNetworkManager
             }
         }
 
-        // For example, with 3 requests the index goes 1→2 here and request 2 is sent; on the next
-        // call it goes to 3, the chain ends and the flag is cleared before the skills step.
+        // For example, with 3 requests the index goes 0→1 here and request 1 is sent; once it
+        // reaches 3, the chain ends and the flag is cleared before the skills step.
         if (++_reportingIdx >= _reportRequests.Count)
         {
             _reportRequests.Clear();
@@ -522,6 +525,15 @@ public class SocialNetworkManager
             stateListener.OnNetworkStateChanged(networkType, networkState);
         }
 
+        // A log-in is followed by the player's sync with the game server, and the callback waits
+        // for it.
+        var network = SocialNetworks[(int)networkType];
+        if (networkState == NetworkState.LoggedIn && network != null && network.CurrentPlayer != null)
+        {
+            network.CurrentPlayer.SyncInternalNetworkId(player => OnPlayerSynced(player, callback));
+            return;
+        }
+
         callback.UseCallback(null);
     }
 
@@ -544,8 +556,8 @@ public class SocialNetworkManager
         //login to internal network
         InternalSocialNetworkController.Login((cb) =>
         {
-            //restore logins to facebook and google play
-            RestoreLoginState(callback);
+            //restore logins to facebook and google play, then the progress of an account new to this device
+            RestoreLoginState(rcb => CheckAndRestoreProgress(callback, rcb));
         });
     }
 

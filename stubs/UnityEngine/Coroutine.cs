@@ -50,7 +50,7 @@ namespace UnityEngine
       if (done || Time.frameCount < _resumeFrame) return;
       if (_waitOn is WaitForSeconds && Time.time < _until) return;
       if (_waitOn is Coroutine && !((Coroutine)_waitOn).done) return;
-      if (_waitOn is WWW && !((WWW)_waitOn).isDone) return;
+      if (_waitOn is WWW && !((WWW)_waitOn).WaitFor(Time.FrameStep)) return;
       if (_waitOn is AsyncOperation && !((AsyncOperation)_waitOn).isDone) return;
       Step();
     }

@@ -99,6 +99,12 @@ namespace UnityEngine
       get { return _task.IsCompleted; }
     }
 
+    /// <summary>A frame of the player lasts its step in real time: a coroutine waits that long for the answer.</summary>
+    internal bool WaitFor(float seconds)
+    {
+      return _task.Wait(TimeSpan.FromSeconds(seconds));
+    }
+
     /// <summary>An image answer becomes a texture of its size; nothing is decoded here.</summary>
     public Texture2D texture
     {
