@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using Xunit;
@@ -33,13 +34,15 @@ public class SocialTests : IDisposable
     using (var newDevice = new StartRunner())
     {
       device.Environment["GAME_SERVER_URL"] = newDevice.Environment["GAME_SERVER_URL"] = _server.Url;
+      device.SaveAfterTutorial();
       device.Run("frames 12", "wait 1", "click Facebook", "wait 1", "click Level1", "click Play", "wait 3", "tap left",
         "wait 5.33", "tap right", "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3",
         "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.1", "tap left",
-        "wait 2.5", "tap right", "wait 2.2", "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left", "wait 5");
-      var output = newDevice.Run("frames 12", "wait 1", "click Facebook", "wait 2", "click Level1", "screen");
+        "wait 2.5", "tap right", "wait 2.2", "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left", "wait 6");
+      var output = newDevice.Run("frames 12", "wait 1", "click Facebook", "wait 2");
+      var save = AESEncryptor.Decrypt(File.ReadAllText(Path.Combine(newDevice.SaveFolder, "SavedGame.dat")), "GameProgress");
 
-      Assert.Contains("LevelDialog(Clone)/Completed/Score: 570", output);
+      Assert.Contains("LevelName=\"ep1_level_1\" Score=\"570\"", save);
       Assert.DoesNotContain("Exception", output);
     }
   }
