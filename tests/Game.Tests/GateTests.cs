@@ -26,11 +26,11 @@ public class GateTests
       {
         start.Environment["GAME_SERVER_URL"] = server.Url;
         start.SaveAfterTutorial(playerId, LevelsBeforeTheGate);
-        var output = start.Run("wait 1", "click Play", "frames 2", "click Gate1", "frames 2", "screen", "click UseKeys", "wait 1",
+        var output = start.Run("wait 1", "click Gate1", "frames 2", "screen", "click UseKeys", "wait 1",
           "click ComingSoon", "frames 2", "screen");
 
         Assert.Contains("GateShop(Clone)/Keys/Count: 2", output);
-        Assert.Contains("dialogs: Donate(Clone)", output);
+        Assert.Contains("Donate(Clone)/Title: Coming soon", output);
         Assert.Equal(0, XmlRpcTests.Send<GetKeysCountResponse>(new GetKeysCountRequest { UserId = player }).KeysCount);
       }
     }
@@ -48,16 +48,16 @@ public class GateTests
     {
       start.SaveAfterTutorial(null, LevelsBeforeTheGate);
       GoogleIABManager.PayNextPurchaseForTest();
-      var output = start.RunInProcess("frames 12", "click Play", "frames 2", "click Level1", "click Close", "click Gate1", "frames 2",
+      var output = start.RunInProcess("frames 12", "click Level1", "click Close", "click Gate1", "frames 2",
         "click Purchase", "frames 2");
       Assert.Contains("gate1: paid", output);
       Assert.Matches(@"banner \d+ shown", output);
 
-      output = start.Run("frames 12", "click Play", "frames 2", "click Level1", "frames 2", "screen", "click Close", "click ComingSoon", "frames 2", "screen");
+      output = start.Run("frames 12", "click Level1", "frames 2", "screen", "click Close", "click ComingSoon", "frames 2", "screen");
       Assert.Contains("ProductType=\"Gate1\"", AESEncryptor.Decrypt(File.ReadAllText(Path.Combine(start.SaveFolder, "BL.dat")), "BillingData"));
-      Assert.Contains("dialogs: LevelDialog(Clone)", output);
+      Assert.Contains("LevelDialog(Clone)/Name: Level 1", output);
       Assert.DoesNotMatch(@"banner \d+ shown", output);
-      Assert.Contains("dialogs: Donate(Clone)", output);
+      Assert.Contains("Donate(Clone)/Title: Coming soon", output);
     }
   }
 }

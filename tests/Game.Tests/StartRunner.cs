@@ -41,9 +41,9 @@ public sealed class StartRunner : IDisposable
   public void SaveAfterTutorial(string playerId = null, params string[] levelsWon)
   {
     Directory.CreateDirectory(SaveFolder);
-    File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<PlayerProgress PlayerName=\"Player\" PlayerId=\""
+    File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<GameProgress><PlayerProgress PlayerName=\"Player\" PlayerId=\""
       + (playerId ?? Guid.NewGuid().ToString()) + "\"><Progress>" + string.Concat(new[] { "Tutorial" }.Concat(levelsWon)
-        .Select(level => "<LevelProgress LevelName=\"" + level + "\" Score=\"0\" Stars=\"0\" />")) + "</Progress></PlayerProgress>", "GameProgress"));
+        .Select(level => "<LevelProgress LevelName=\"" + level + "\" Score=\"0\" Stars=\"0\" />")) + "</Progress></PlayerProgress></GameProgress>", "GameProgress"));
   }
 
   /// <summary>Runs the start in this process (so that a test's own call, such as a paid purchase, reaches it), on its own game server.</summary>
