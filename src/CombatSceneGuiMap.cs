@@ -761,10 +761,12 @@ public class CombatSceneGuiMap : MonoBehaviour
 
     public void OnGuiToggleSound()
     {
+        SoundController.Instance.EffectsEnabled = !SoundController.Instance.EffectsEnabled;
     }
 
     public void OnGuiToggleMusic()
     {
+        SoundController.Instance.MusicEnabled = !SoundController.Instance.MusicEnabled;
     }
 
     /// <summary>
@@ -823,7 +825,8 @@ public class CombatSceneGuiMap : MonoBehaviour
         PauseButtonSprite.spriteName = "Play";
         _pauseScreenInstance = NGUITools.AddChild(NearRoot.gameObject, this.PauseScreen);
         TweenerStateManager.Instance.SetState(TweenerStateManager.GUIState.Pause);
-        AdController.ShowBanner(AdController.AdBannerType.PauseScreen);
+        if (showBanner)
+            AdController.ShowBanner(AdController.AdBannerType.PauseScreen);
         SoundController.Instance.MusicPaused = true;
     }
 

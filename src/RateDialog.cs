@@ -36,7 +36,7 @@ public class RateDialog : MonoBehaviour
             return;
         }
 
-        RateLater();
+        MainMenuController.Instance.RateLater();
     }
 
     /// <summary>

@@ -15,12 +15,13 @@ public static partial class Scenes
     Engine.RegisterScene("CombatScene", CombatScene);
   }
 
-  /// <summary>The first scene: the main camera and GameLoader with its progress bar.</summary>
+  /// <summary>The first scene: the main camera, GameLoader with its progress bar, and the server self-check.</summary>
   private static void Loader()
   {
     MainCamera("Main Camera");
     var loader = new GameObject("GameLoader").AddComponent<GameLoader>();
     loader.LoadProgress = Prefab("GUI/LoadProgress", loader.transform).GetComponent<UIProgressBar>();
+    new GameObject("XmlRpcUnitTests").AddComponent<XmlRpcUnitTests>();
   }
 
   /// <summary>The map: the menus, the level map and its camera, the two UI roots.</summary>

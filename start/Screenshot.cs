@@ -12,8 +12,15 @@ public static class Screenshot
     if (MainMenuController.Instance != null)
       Console.WriteLine("[screen] dialogs: " + string.Join(", ", MainMenuController.Instance.Dialogs.Reverse().Where(d => d.Dialog != null).Select(d => d.Dialog.name)));
     foreach (var label in Object.FindObjectsOfType<UILabel>().OrderBy(l => l.GetHashCode()))
-      if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
+      if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text) && Drawn(label))
         Console.WriteLine("[screen] " + Path(label.transform) + ": " + label.text.Replace("\n", " / "));
+  }
+
+  /// <summary>A widget is drawn by the nearest panel above it, unless that panel is switched off.</summary>
+  private static bool Drawn(UILabel label)
+  {
+    var panel = label.GetComponentInParent<UIPanel>();
+    return panel == null || panel.enabled;
   }
 
   private static string Path(Transform t)
