@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 /// <summary>The map HUD is reached on a first run through the start screen's Play, which leaves it under the preloader.</summary>
@@ -26,6 +27,24 @@ public class SettingsTests
 
       Assert.Contains("MapGui(Clone)/Settings/Label: Настройки", output[1]);
       Assert.Contains("MapGui(Clone)/Settings/Label: Settings", output[2]);
+    }
+  }
+
+  [Fact]
+  public void NeverInTheRateDialogAfterAWonLevelIsKept()
+  {
+    using (var start = new StartRunner())
+    {
+      start.Run("frames 12", "click Play", "frames 2", "key Asterisk", "click OpenAll", "frames 2");
+      var output = start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left",
+        "wait 5.33", "tap right", "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3",
+        "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.1", "tap left",
+        "wait 2.5", "tap right", "wait 2.2", "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left",
+        "wait 6", "click Next", "wait 3", "screen", "click Never", "screen");
+
+      Assert.Contains("Rate(Clone)/Text: Enjoying the game? Please rate it!", output);
+      Assert.Contains("[screen] dialogs: MapGui(Clone)", output);
+      Assert.Contains("\"RateState\": 1", File.ReadAllText(Path.Combine(start.SaveFolder, "PlayerPrefs.json")));
     }
   }
 }
