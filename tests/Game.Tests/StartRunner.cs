@@ -38,8 +38,9 @@ public sealed class StartRunner : IDisposable
   public void SaveAfterTutorial()
   {
     Directory.CreateDirectory(SaveFolder);
-    File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<PlayerProgress PlayerName=\"Player\" PlayerId=\""
-      + Guid.NewGuid() + "\"><Progress><LevelProgress LevelName=\"Tutorial\" Score=\"0\" Stars=\"0\" /></Progress></PlayerProgress>", "GameProgress"));
+    File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<GameProgress><PlayerProgress PlayerName=\"Player\" PlayerId=\""
+      + Guid.NewGuid() + "\"><Progress><LevelProgress LevelName=\"Tutorial\" Score=\"0\" Stars=\"0\" /></Progress></PlayerProgress></GameProgress>",
+      "GameProgress"));
   }
 
   public void Dispose()
