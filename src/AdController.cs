@@ -65,9 +65,8 @@ public class AdController : MonoBehaviour
 
 	private void InternalShowBanner(AdBannerType adBannerType)
 	{
-		// Checked before any state changes, so after purchases both show and hide calls leave
-		// everything as it is.
-		if (BillingController.Instance != null && BillingController.Instance.HasCompletePurchases)
+		// After purchases no banner is shown; a hide still hides the one that is up.
+		if (adBannerType != AdBannerType.None && BillingController.Instance != null && BillingController.Instance.HasCompletePurchases)
 		{
 			return;
 		}
