@@ -133,7 +133,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 
     private void RespawnBoss(IInteractiveObject interactiveObject, bool destroy = true)
     {
-        var old = interactiveObject as MonoBehaviour;
+        var old = interactiveObject as Enemy;
         if (old == null)
         {
             return;
@@ -214,10 +214,8 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
             _throwBossCounter = Profile.ThrowBossRoundsCount;
         }
 
-        // Example with 3 types: after the 1st, 2nd and 3rd spawns the bar shows 3/3, 2/3 and 0.
-        CombatSceneGuiMap.Instance.SetBossHealth((_usedBossCount == Profile.BossTypes.Count)
-            ? 0
-            : (float)(Profile.BossTypes.Count - _usedBossCount + 1) / (float)Profile.BossTypes.Count);
+        // Example with 3 types: after the 1st, 2nd and 3rd spawns the bar shows 3/3, 2/3 and 1/3.
+        CombatSceneGuiMap.Instance.SetBossHealth((float)(Profile.BossTypes.Count - _usedBossCount + 1) / (float)Profile.BossTypes.Count);
     }
 
     private void StartIdle()

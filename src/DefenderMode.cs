@@ -62,7 +62,6 @@ public class DefenderMode : GameModeBase<DefenderModeProfile>, IInteractiveObjec
 	protected override void Start()
     {
         base.Start();
-        CreateWeapon();
         InteractiveObjectListener.AddInteractiveObjectListener(this);
 	}
 

@@ -284,7 +284,6 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
         AdController.HideBanner();
         AchievementController.Init();
         Shader.WarmupAllShaders();
-        FXBloodSpawner.Init();
 
         var hitReactionMapProfile = Resources.Load<HitReactionMapProfile>("DesignData/AnimationConfig/HitReactionMapProfile");
         HitReactionMap = new HitReactionMapProfileDictionary(hitReactionMapProfile);
@@ -737,6 +736,8 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
         CurrentLevel = levelScenario;
 
         InitGameMode(levelScenario);
+        // The blood pool reads WeaponMode's blood colour, so it is built once the mode is attached.
+        FXBloodSpawner.Init();
 
         TimeWarpContoller.Instance.EnemySpeedFactor = levelScenario.EnemySpeedFactor;
         TimeWarpContoller.Instance.WarpFactor = levelScenario.DefaultWarpFactor;

@@ -96,15 +96,15 @@ public class Shooter : UnitBase
 		
 		ThrowProjectileType = UnityEngine.Random.Range(0, Unit.HitTypeCount);
 		var characterPos = Global.Instance.Character.Pos.x;
-		Orientation = Mathf.Sign(Pos.x - characterPos) > 0 ? Side.Right : Side.Left;
+		Orientation = Mathf.Sign(Pos.x - characterPos) > 0 ? Side.Left : Side.Right;
 		var screenWidth = CombatCamera.Instance.GetScreenWidth(transform.position.z) / 2.0f;
 		// Starts half a screen width from the hero on the shooter's side, so it flies in from the
 		// screen edge.
 		_startPos = Mathf.Sign(Pos.x - characterPos) * screenWidth + characterPos;
 		_characterStopDistance = UnityEngine.Random.Range(_enemyProfile.CommonProfile.MinThrowProjectileDistance, _enemyProfile.CommonProfile.MaxThrowProjectileDistance);
 		_targetPos = Mathf.Sign(Pos.x - characterPos) * _characterStopDistance + characterPos;
-		transform.localScale = new Vector3(1f, 1f, Orientation == Side.Right ? 1 : -1);
-		transform.localRotation = Quaternion.Euler(0f, Orientation == Side.Right ? 180f : 0f, 0f);
+		transform.localScale = new Vector3(1f, 1f, Orientation == Side.Left ? 1 : -1);
+		transform.localRotation = Quaternion.Euler(0f, Orientation == Side.Left ? 180f : 0f, 0f);
 		UpdatePosition();
 		
 		var material = gameObject.GetComponent<MaterialHandler2>();

@@ -13,7 +13,9 @@ public static partial class Scenes
     var hero = new GameObject("Character").AddComponent<MainCharacter>();
     hero.enabled = hero.EventTimer.enabled = false;
     Prefab("Scenes/Combat/CombatCamera", null);
-    Prefab("Scenes/Combat/HUD", null);
+    var hud = Prefab("Scenes/Combat/HUD", null);
+    // The timed mode's clock; its GuiMarker hides it in the other modes.
+    Prefab("GUI/Combat/TimeModeWidget", hud.transform.Find("NearRoot"));
     new GameObject("ShadowMap").AddComponent<ShadowMap>().ShadowPrefab = Resources.Load<GameObject>("FX/Shadow");
     new GameObject("Floor").AddComponent<Floor>();
     new GameObject("FxPlane").AddComponent<FxPlane>();

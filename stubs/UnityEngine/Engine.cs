@@ -58,12 +58,14 @@ namespace UnityEngine
       LoadSceneNow(name);
     }
 
-    /// <summary>Runs one frame: Start of new components, Update, coroutines, invokes, LateUpdate, the end of the frame.</summary>
+    /// <summary>Runs one frame: Start of new components, Update, coroutines, invokes, animators, LateUpdate, the end of the frame.</summary>
     public static void RunFrame()
     {
       Time.Advance();
       RunStarts();
-      foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Messages.Send(mb, "Update", null);
+      // Update and LateUpdate run the newest behaviour first (Unity promises no order; the game expects this one: a
+      // projectile thrown at the hero moves before the hero's own Update strikes it).
+      foreach (var mb in Live().AsEnumerable().Reverse()) if (mb.started && mb.isActiveAndEnabled) Messages.Send(mb, "Update", null);
       foreach (var mb in Live())
       {
         foreach (var co in mb.coroutines.ToArray()) if (!co.atEndOfFrame) co.Resume();
@@ -74,7 +76,10 @@ namespace UnityEngine
           Messages.Send(mb, inv.methodName, null);
         }
       }
-      foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Messages.Send(mb, "LateUpdate", null);
+      foreach (var go in SceneObjects())
+        foreach (var animator in go.GetComponents<Animator>())
+          if (animator.isActiveAndEnabled) animator.Evaluate(Time.deltaTime);
+      foreach (var mb in Live().AsEnumerable().Reverse()) if (mb.started && mb.isActiveAndEnabled) Messages.Send(mb, "LateUpdate", null);
       foreach (var mb in Live())
         foreach (var co in mb.coroutines.ToArray()) if (co.atEndOfFrame) co.Resume();
       foreach (var d in Destroys.ToArray())

@@ -349,18 +349,36 @@ namespace UnityEngine
     }
   }
 
+  /// <summary>The animator's clips; with no state machine here, the first one is the state that plays.</summary>
   public class RuntimeAnimatorController : Object
   {
+    public AnimationClip[] animationClips = new AnimationClip[0];
+  }
+
+  public class AnimationClip : Object
+  {
+    public float length;
+    public AnimationEvent[] events = new AnimationEvent[0];
+  }
+
+  /// <summary>A function of the animated object's scripts, called when the clip passes its time.</summary>
+  [Serializable]
+  public class AnimationEvent
+  {
+    public float time;
+    public string functionName;
   }
 
   public class Avatar : Object
   {
   }
 
-  /// <summary>Keeps its parameters; there is no state machine.</summary>
+  /// <summary>Keeps its parameters; there is no state machine: the controller's first clip plays once, at speed,
+  /// and calls its events' functions on the object.</summary>
   public class Animator : Behaviour
   {
     private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+    private float _clipTime;
     public float speed = 1f;
     public float playbackTime;
     public Avatar avatar;
@@ -380,6 +398,16 @@ namespace UnityEngine
     public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
     public void ResetTrigger(int id) { _parameters.Remove(id); }
     public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+
+    internal void Evaluate(float deltaTime)
+    {
+      if (runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) return;
+      var clip = runtimeAnimatorController.animationClips[0];
+      var from = _clipTime;
+      _clipTime = Mathf.Min(_clipTime + deltaTime * speed, clip.length);
+      foreach (var e in clip.events)
+        if (e.time > from && e.time <= _clipTime && !destroyed) gameObject.SendMessage(e.functionName);
+    }
   }
 
   [Serializable]

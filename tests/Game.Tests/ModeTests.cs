@@ -1,0 +1,40 @@
+using System.Linq;
+using Xunit;
+
+public class ModeTests
+{
+  [Fact]
+  public void TimedLevelIsLostWhenTheClockRunsOut()
+  {
+    var output = Play("Level2", "2 screen 900");
+
+    Assert.Contains("WarmingGUI(Clone)/ModeName: Against the clock", output);
+    Assert.Contains("TimeModeWidget/TimeLeft: 0", output);
+    Assert.Contains("Lost level / ep1_level_2", output);
+  }
+
+  [Theory]
+  [InlineData("Level3", "146 R 56 L 56 R 4 R 4 R 73 L 55 R 56 L 4 L 4 L 60", "Won level / ep1_level_3", "Score/Label: 2400")]
+  [InlineData("Level4", "150 R 58 L 58 R 56 L 59 R 56 L 60", "Won level / ep1_level_4", "Health/Grid/4/Heart")]
+  [InlineData("Level5", "157 R 83 L 69 R 4 R 4 R 69 L 74 R 65 L 4 L 4 L 4 L 4 L 60", "Won level / ep1_level_5", "EnemyCounter/Label: 0")]
+  [InlineData("Level6", "227 R 4 R 4 R 44 R 4 R 4 R 44 R 4 R 4 R 60", "Won level / ep1_level_6", "Score/Label: 1500")]
+  public void WeaponDefenderThunderstormAndBossLevelsAreWonAtTheirEnd(string level, string script, string won, string shown)
+  {
+    var output = Play(level, script);
+
+    Assert.Contains(won, output);
+    Assert.Contains(shown, output);
+  }
+
+  /// <summary>Starts the level from the map, then runs the script: L and R are taps, a number is that many frames.</summary>
+  private static string Play(string level, string script)
+  {
+    using (var start = new StartRunner())
+    {
+      var commands = script.Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : c == "screen" ? c : "frames " + c);
+      var output = start.Run(new[] { "frames 12", "click " + level, "click Play", "wait 3", "tap left" }.Concat(commands).Concat(new[] { "screen" }).ToArray());
+      Assert.DoesNotContain("Exception", output);
+      return output;
+    }
+  }
+}
