@@ -6,11 +6,12 @@ public class ModeTests
   [Fact]
   public void TimedLevelIsLostWhenTheClockRunsOut()
   {
-    var output = Play("Level2", "2 screen 900");
+    var output = Play("Level2", "2 screen 450 screen 300");
 
     Assert.Contains("WarmingGUI(Clone)/ModeName: Against the clock", output);
     Assert.Contains("TimeModeWidget/TimeLeft: 0", output);
     Assert.Contains("Lost level / ep1_level_2", output);
+    Assert.Contains("Fail(Clone)/Title: You were defeated", output);
   }
 
   [Theory]
@@ -31,6 +32,7 @@ public class ModeTests
   {
     using (var start = new StartRunner())
     {
+      start.SaveAfterTutorial(Enumerable.Range(1, level[5] - '1').Select(i => "ep1_level_" + i).ToArray());
       var commands = script.Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : c == "screen" ? c : "frames " + c);
       var output = start.Run(new[] { "frames 12", "click " + level, "click Play", "wait 3", "tap left" }.Concat(commands).Concat(new[] { "screen" }).ToArray());
       Assert.DoesNotContain("Exception", output);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 /// <summary>Runs the start (`dotnet start.dll`) as its own process on a command script, as a player would.</summary>
 public sealed class StartRunner : IDisposable
@@ -34,13 +35,15 @@ public sealed class StartRunner : IDisposable
     }
   }
 
-  /// <summary>Writes the save of a player who has left or finished the tutorial: its progress opens level 1.</summary>
-  public void SaveAfterTutorial()
+  /// <summary>Writes the save of a player who has left or finished the tutorial: its progress opens level 1, and the
+  /// next level after each level named as won.</summary>
+  public void SaveAfterTutorial(params string[] wonLevels)
   {
     Directory.CreateDirectory(SaveFolder);
     File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<GameProgress><PlayerProgress PlayerName=\"Player\" PlayerId=\""
-      + Guid.NewGuid() + "\"><Progress><LevelProgress LevelName=\"Tutorial\" Score=\"0\" Stars=\"0\" /></Progress></PlayerProgress></GameProgress>",
-      "GameProgress"));
+      + Guid.NewGuid() + "\"><Progress><LevelProgress LevelName=\"Tutorial\" Score=\"0\" Stars=\"0\" />"
+      + string.Concat(wonLevels.Select(l => "<LevelProgress LevelName=\"" + l + "\" Score=\"100\" Stars=\"1\" />"))
+      + "</Progress></PlayerProgress></GameProgress>", "GameProgress"));
   }
 
   public void Dispose()
