@@ -284,7 +284,6 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
         AdController.HideBanner();
         AchievementController.Init();
         Shader.WarmupAllShaders();
-        FXBloodSpawner.Init();
 
         var hitReactionMapProfile = Resources.Load<HitReactionMapProfile>("DesignData/AnimationConfig/HitReactionMapProfile");
         HitReactionMap = new HitReactionMapProfileDictionary(hitReactionMapProfile);
@@ -349,7 +348,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
             LiveController.Instance.OnLiveLost();
         }
 
-        StartCoroutine(OnGameOverCoroutine(false));
+        StartCoroutine("OnGameOverCoroutine", false);
 
         MaterialController2.Instance.StartEvent(CommonMaterialPropertiesMap.EventTypeMap.EventType.CharacterDeath, this, null);
 
@@ -477,8 +476,9 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
                 ? EnemySpawner.Instance.CurrentLevelScenario.EnemySpeedFactor
                 : 1;
         _isGameOverAllowed = false;
-        StopCoroutine(OnGameOverCoroutine(true));
+        StopCoroutine("OnGameOverCoroutine");
         StopCoroutine("EndLevelCoroutine");
+        _isCompleteLevelCalled = false;
         var combatCamera = FindObjectOfType<CombatCamera>();
         if (combatCamera != null)
         {
@@ -737,6 +737,8 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
         CurrentLevel = levelScenario;
 
         InitGameMode(levelScenario);
+        // The blood pool reads WeaponMode's blood colour, so it is built once the mode is attached.
+        FXBloodSpawner.Init();
 
         TimeWarpContoller.Instance.EnemySpeedFactor = levelScenario.EnemySpeedFactor;
         TimeWarpContoller.Instance.WarpFactor = levelScenario.DefaultWarpFactor;
@@ -976,7 +978,7 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
 
         _isCompleteLevelCalled = true;
         EnemySpawner.Instance.Pause = true;
-        StartCoroutine(EndLevelCoroutine(3));
+        StartCoroutine("EndLevelCoroutine", 3f);
         AchievementController.Instance.OnLevelComplete();
         
         InGameData.Analytics.LogEvent("Game state", "Won level", CurrentLevel.name, 0);

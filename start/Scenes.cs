@@ -15,21 +15,23 @@ public static partial class Scenes
     Engine.RegisterScene("CombatScene", CombatScene);
   }
 
-  /// <summary>The first scene: the main camera and GameLoader with its progress bar.</summary>
+  /// <summary>The first scene: the main camera, GameLoader with its progress bar, and the server self-check.</summary>
   private static void Loader()
   {
     MainCamera("Main Camera");
     var loader = new GameObject("GameLoader").AddComponent<GameLoader>();
     loader.LoadProgress = Prefab("GUI/LoadProgress", loader.transform).GetComponent<UIProgressBar>();
+    new GameObject("XmlRpcUnitTests").AddComponent<XmlRpcUnitTests>();
   }
 
   /// <summary>The map: the menus, the level map and its camera, the two UI roots.</summary>
   private static void Map()
   {
+    // The menu first: its Start gives the map camera its profile before Map's Start moves that camera.
+    Prefab("Scenes/Map/MainMenu", null);
     Prefab("Scenes/Map/Map", null);
     Prefab("Scenes/Map/UIRoot2D", null);
     Prefab("Scenes/Map/UIRoot3D", null);
-    Prefab("Scenes/Map/MainMenu", null);
   }
 
   private static Camera MainCamera(string name)

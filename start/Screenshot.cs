@@ -1,5 +1,5 @@
 // The start's `screen` command: the active dialogs, the running buffs and time warp, the text of every visible
-// label and the fill of every part-filled sprite.
+// label, the fill of every part-filled sprite and the level selectors' stars.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -18,11 +18,20 @@ public static class Screenshot
     if (warp != null && warp.CurrentTimeWarps.Count > 0)
       Console.WriteLine(FormattableString.Invariant($"[screen] time warp: hero x{warp.CharacterTimeWarpFactor:0.00}, enemies x{warp.EnemyTimeWarpFactor:0.00}"));
     foreach (var label in Object.FindObjectsOfType<UILabel>().OrderBy(l => l.GetHashCode()))
-      if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
+      if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text) && Drawn(label))
         Console.WriteLine("[screen] " + Path(label.transform) + ": " + label.text.Replace("\n", " / "));
     foreach (var sprite in Object.FindObjectsOfType<UIBasicSprite>().OrderBy(s => s.GetHashCode()))
       if (sprite.enabled && sprite.alpha > 0f && sprite.fillAmount < 1f)
         Console.WriteLine(FormattableString.Invariant($"[screen] {Path(sprite.transform)}: filled {sprite.fillAmount:0.00}"));
+    foreach (var selector in Object.FindObjectsOfType<LevelSelector>().OrderBy(s => s.GetHashCode()))
+      Console.WriteLine("[screen] " + selector.name + " stars: " + selector.Stars.Count(s => s.gameObject.activeInHierarchy && s.spriteName == "Star_Full"));
+  }
+
+  /// <summary>A widget is drawn by the nearest panel above it, unless that panel is switched off.</summary>
+  private static bool Drawn(UILabel label)
+  {
+    var panel = label.GetComponentInParent<UIPanel>();
+    return panel == null || panel.enabled;
   }
 
   private static string Path(Transform t)

@@ -26,6 +26,7 @@ namespace UnityEngine
   {
     private readonly MonoBehaviour _owner;
     internal readonly IEnumerator routine;
+    internal string methodName;
     private object _waitOn;
     private float _until;
     private int _resumeFrame;
@@ -50,7 +51,7 @@ namespace UnityEngine
       if (done || Time.frameCount < _resumeFrame) return;
       if (_waitOn is WaitForSeconds && Time.time < _until) return;
       if (_waitOn is Coroutine && !((Coroutine)_waitOn).done) return;
-      if (_waitOn is WWW && !((WWW)_waitOn).isDone) return;
+      if (_waitOn is WWW && !((WWW)_waitOn).WaitFor(Time.FrameStep)) return;
       if (_waitOn is AsyncOperation && !((AsyncOperation)_waitOn).isDone) return;
       Step();
     }

@@ -4,15 +4,10 @@ using Xunit;
 
 public class SkillTests
 {
-  // Level 1 won tap by tap (CombatTests); the win opens its skill, Internal Reserves.
-  private static readonly string[] WinLevelOne =
-  {
-    "frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 5.33", "tap right", "wait 2.6", "tap left",
-    "wait 0.3", "tap right", "wait 3", "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.1", "tap left",
-    "wait 2.5", "tap right", "wait 2.2", "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left", "wait 6"
-  };
+  // The map's debug panel opens every skill.
+  private static readonly string[] OpenAllSkills = { "frames 12", "click Play", "frames 2", "key Asterisk", "click OpenAllSkills", "frames 2" };
 
-  // From the map, the level dialog's skill selector: the opened skill is dragged into the first slot.
+  // The level dialog's skill selector: the first skill, Internal Reserves, is dragged into the first slot.
   private static readonly string[] ChooseTheSkill =
   {
     "frames 12", "click Level1", "click SkillsButton", "frames 2", "drag SkillIcon(Clone)#1 Slot1", "click Close"
@@ -23,7 +18,8 @@ public class SkillTests
   {
     using (var start = new StartRunner())
     {
-      start.Run(WinLevelOne);
+      start.SaveAfterTutorial();
+      start.Run(OpenAllSkills);
       start.Run(ChooseTheSkill);
       var output = start.Run("frames 12", "click Level1", "click SkillsButton", "frames 2", "click Slot1/SkillIcon(Clone)", "screen");
 
@@ -38,11 +34,12 @@ public class SkillTests
   {
     using (var start = new StartRunner())
     {
-      start.Run(WinLevelOne);
+      start.SaveAfterTutorial();
+      start.Run(OpenAllSkills);
       var output = start.Run(ChooseTheSkill.Concat(new[]
       {
         "click Play", "wait 3", "tap left", "wait 5.33", "tap right", "screen", "wait 2.6", "tap left", "screen", "wait 0.3",
-        "tap right", "wait 3", "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "screen", "wait 2.1", "screen"
+        "tap right", "wait 3", "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.3", "screen", "wait 2.1", "screen"
       }).ToArray());
 
       var screens = output.Split("> screen");
@@ -57,17 +54,20 @@ public class SkillTests
   }
 
   [Fact]
-  public void ThreeQuickStrikesToOneSideAreAComboThatFiresItsBuff()
+  public void ThreeQuickStrikesToTheLeftAreAComboThatRestoresAHeart()
   {
     using (var start = new StartRunner())
     {
+      start.SaveAfterTutorial();
       var output = start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 5.33", "tap right",
-        "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3", "tap right", "wait 0.4", "tap right", "wait 0.4",
-        "tap right", "wait 0.2", "screen");
+        "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3", "tap right", "wait 0.6", "tap right", "wait 0.6",
+        "tap right", "wait 0.1", "tap left", "wait 2.5", "tap right", "wait 2.2", "tap left", "screen", "wait 0.4",
+        "tap left", "wait 0.4", "tap left", "wait 0.2", "screen").Split("> screen");
 
-      Assert.Contains("buffs: FlamingStrikeBuff", output);
-      Assert.Contains("Notifications/Notification(Clone)/Label: Flaming Strike", output);
-      Assert.DoesNotContain("Exception", output);
+      Assert.DoesNotContain("Health/Grid/4/Heart", output[1]);
+      Assert.Contains("buffs: InternalReservesBuff", output[2]);
+      Assert.Contains("Health/Grid/4/Heart", output[2]);
+      Assert.DoesNotContain("Exception", output[2]);
     }
   }
 }

@@ -1,0 +1,35 @@
+using System;
+using Xunit;
+
+public class LivesTests
+{
+  [Fact]
+  public void ALostLifeComesBackAfterTenMinutesOfGameTime()
+  {
+    using (var start = new StartRunner())
+    {
+      start.SaveAfterTutorial();
+      // The hero dies in level 1 (one life), and the fight left open at the quit costs one more at the next start.
+      start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 60");
+      var output = start.Run("frames 12", "click Play", "frames 2", "screen", "wait 600", "screen");
+
+      var lost = output.IndexOf("Medal/Lives: 3/5", StringComparison.Ordinal);
+      Assert.True(lost >= 0, output);
+      Assert.True(output.IndexOf("Medal/Lives: 4/5", lost, StringComparison.Ordinal) > lost, output);
+    }
+  }
+
+  [Fact]
+  public void APaidPackAddsItsLivesAndTheyAreKept()
+  {
+    using (var start = new StartRunner())
+    {
+      GoogleIABManager.PayNextPurchaseForTest();
+      var output = start.RunInProcess("frames 12", "click Play", "click Medal", "frames 2", "click Pack2", "frames 2", "screen");
+      Assert.Contains("live_pack_2_managed: paid", output);
+      Assert.Contains("ItemReceived(Clone)/Count/Label: 6", output);
+
+      Assert.Contains("Medal/Extra/Label: 6", start.Run("frames 12", "click Play", "frames 2", "screen"));
+    }
+  }
+}
