@@ -91,9 +91,8 @@ public class HelloFlipperNote : TutorialNoteBase
 
     public override void Stop()
     {
-        // Assumes an enemy was found. If the step is stopped before that, _enemy is still null
-        // here.
-        _enemy.OnFlipComplete -= OnFlipCompete;
+        if (_enemy != null)
+            _enemy.OnFlipComplete -= OnFlipCompete;
         DestroyTutorialBubble();
         DestroyFinger();
     }
