@@ -18,12 +18,13 @@ public class TutorialTests
       foreach (var text in new[] { "Message: This is you.", "Message: This is an enemy.", "Message: Tap this side to hit it.",
         "Note(Clone)/Text: You hit only enemies inside your hit range.", "Message: This enemy jumps over you. Hit it!",
         "Message: Now it is on the other side. Hit it again!", "Message: This one blocks. Hit it until it falls!",
-        "Note(Clone)/Text: Hit the knife back!", "Message: Pick up the weapon!",
+        "Note(Clone)/Text: Hit the shuriken back!", "Message: Pick up the weapon!",
         "Note(Clone)/Text: A sub-boss! Hit it on the side the hints show.", "Health/BubbleTop(Clone)/Message: This is your health.",
-        "Notification(Clone)/Text: Well done!", "Popup(Clone)/Text: Tutorial complete!",
+        "Notification(Clone)/Label: Well done!", "Popup(Clone)/Text: Tutorial complete!",
         "TutorialNote(Clone)/Text: This is the map of levels.", "TutorialNote(Clone)/Text: Tap a level, then Play." })
         Assert.Contains(text, output);
       Assert.Contains("Finger(Clone)/Finger", output);
+      Assert.True(output.IndexOf("Grid/0/Heart") > output.IndexOf("A sub-boss!"));
       Assert.DoesNotContain("Exception", output);
       Assert.Contains("[screen] dialogs: MapGui(Clone)", second);
       Assert.DoesNotContain("CombatScene", second);
