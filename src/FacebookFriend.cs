@@ -46,7 +46,17 @@ public class FacebookFriend : IFriendProfile
             return;
         }
 
-        result.UseCallback(true);
+        XmlRpcHandler.SendRequest(new GetUserIdFBRequest { FacebookUserId = SocialNetworkId }, info =>
+        {
+            if (!info.NoErrors || !(info.Response is GetUserIdFBResponse))
+            {
+                result.UseCallback(false);
+                return;
+            }
+
+            InternalNetworkId = ((GetUserIdFBResponse)info.Response).UserId;
+            result.UseCallback(true);
+        });
     }
 
     public void DownloadProfileImage(Action<Texture2D> result)

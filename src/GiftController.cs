@@ -82,9 +82,7 @@ public class GiftController : MonoBehaviour
             var player = SocialNetworkManager.InternalSocialNetworkController.CurrentPlayer;
             if (player == null || player.InternalNetworkId == 0)
             {
-                // Returns null, not an empty sequence, when there is no player, so callers must
-                // check before enumerating.
-                return null;
+                return Enumerable.Empty<Gift>();
             }
             return Gifts.Where(x => x.ReceiverId == player.InternalNetworkId && x.IsWarned == false);
         }
@@ -133,6 +131,7 @@ public class GiftController : MonoBehaviour
             var response = info.Response as GetGiftsResponse;
             if (info.NoErrors && response != null)
             {
+                Gifts.AddRange(response.Gifts.Select(x => new Gift(player.InternalNetworkId, x)));
                 RecalcExtraLives();
                 result.UseCallback(true);
             }
@@ -173,6 +172,9 @@ public class GiftController : MonoBehaviour
         // Ids are boxed to object for the XML-RPC request.
         var ids = gifts.Select(x => x.Id).ToList().Cast<object>().ToList();
         XmlRpcHandler.SendRequest(new SetWarnedGiftsRequest { Gifts = ids }, info => result.UseCallback(info.NoErrors));
+
+        // The lives among them reach the player's lives once, as the player is told of them.
+        LiveController.Instance.AddExtraLives(gifts.Count(x => x.Type == Gift.GiftType.Live));
 
         // Gifts are flagged as warned locally as soon as the request is sent, without waiting for
         // its reply. A later HasNewGifts is therefore false even if the request fails.

@@ -249,6 +249,7 @@ public class GooglePlayNetwork : ISocialNetwork
       {
         var fr = new GooglePlayFriend(friend.id, friend.userName, friend.image);
         _googlePlayerProfile.AddFriend(fr);
+        fr.SyncProfile(null);
       }
 
       GameObjectUtility.UseCallback(callback, null);

@@ -65,9 +65,14 @@ public class InGameData : MonoBehaviour
 		LoadProgress(() =>
 		{
 			LiveController.Init(gameObject);
+			GiftController.Init(gameObject);
 			// The social network starts only after progress exists, because its callback refreshes
-			// the main menu from that progress.
-			SocialNetworkManager.Instance.Init(delegate(SocilaNetworkCallbackParams cbParam) { MainMenuController.Instance.Refresh(); });
+			// the main menu from that progress; the player's gifts follow, once the server knows it.
+			SocialNetworkManager.Instance.Init(delegate(SocilaNetworkCallbackParams cbParam)
+			{
+				MainMenuController.Instance.Refresh();
+				GiftController.Instance.InitGiftsData(res => MainMenuController.Instance.OnGiftsReceived());
+			});
 			ProgressLoaded = true;
 		});
 		
