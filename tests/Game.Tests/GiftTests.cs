@@ -15,7 +15,7 @@ public class GiftTests : IDisposable
     _sender.Environment["SIGNIN_PLAYER"] = "0";
     _receiver.Environment["SIGNIN_PLAYER"] = "1";
     _sender.SaveAfterTutorial();
-    _receiver.SaveAfterTutorial();
+    _receiver.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2", "ep1_level_3", "ep1_level_4", "ep1_level_5", "ep1_level_6");
   }
 
   public void Dispose()
@@ -28,17 +28,19 @@ public class GiftTests : IDisposable
   [Fact]
   public void ALifeAndAKeySentArriveAtTheFriendsNextStartAndTheLifeIsCounted()
   {
-    // The friend's Facebook id is known to the server, and the friend has lost two lives in level 1 (3/5 at its next start).
+    // The friend, at the first gate, is known to the server by its Facebook id and has lost two lives in level 1 (3/5 at its next start).
     _receiver.Run("frames 12", "wait 1", "click Facebook", "wait 1", "click Level1", "click Play", "wait 3", "tap left", "wait 60");
     _sender.Run("frames 12", "wait 1", "click Facebook", "wait 1", "click Play", "frames 2", "click Gifts", "frames 3",
       "click Friend(Clone)", "click Send", "wait 1", "click Keys", "click Send", "wait 1");
-    var output = _receiver.Run("frames 12", "wait 1", "click Play", "frames 3", "screen", "click OK", "frames 2", "screen");
+    var output = _receiver.Run("frames 12", "wait 1", "click Play", "frames 3", "screen", "click OK", "frames 2", "screen",
+      "click Gate1", "frames 2", "screen");
 
-    // One row a gift type from the sender: a life and a key.
+    // One row a gift type from the sender: a life and a key; the key is in the gate shop's count.
     Assert.Equal(2, Regex.Matches(output, "GiftsReceived\\(Clone\\)/Players/Player\\(Clone\\)/Name: Facebook Player One").Count);
     Assert.Equal(2, Regex.Matches(output, "GiftsReceived\\(Clone\\)/Players/Player\\(Clone\\)/Amount: x1").Count);
     Assert.Contains("SendRequest SetWarnedGifts", output);
     Assert.Contains("Medal/Lives: 4/5", output);
+    Assert.Contains("GateShop(Clone)/Keys/Count: 1", output);
   }
 
   [Fact]
