@@ -44,6 +44,7 @@ public sealed class StartRunner : IDisposable
     File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<GameProgress><PlayerProgress PlayerName=\"Player\" PlayerId=\""
       + (playerId ?? Guid.NewGuid().ToString()) + "\"><Progress>" + string.Concat(new[] { "Tutorial" }.Concat(levelsWon)
         .Select(level => "<LevelProgress LevelName=\"" + level + "\" Score=\"0\" Stars=\"0\" />")) + "</Progress></PlayerProgress></GameProgress>", "GameProgress"));
+    File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{ \"TutorialComplete\": 1 }");
   }
 
   /// <summary>Runs the start in this process (so that a test's own call, such as a paid purchase, reaches it), on its own game server.</summary>
