@@ -81,6 +81,7 @@ public class AchievementController :
         foreach (IAchievementHandler handler in achievements) {
             handler.OnLevelStarted();
         }
+        IterateHandlers();
     }
 
     public void OnLevelComplete() {

@@ -1338,6 +1338,7 @@ public class Enemy : Unit, IInteractiveObject
 		this.RemoveFromInteractiveObjects();
 		base.InstantKill(killer);
 		this.DestroyWeaponIcon();
+		AchievementController.Instance.OnInstantKill(this);
 		MainCharacter mainCharacter = killer as MainCharacter;
 		if (mainCharacter == null)
 		{

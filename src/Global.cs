@@ -888,6 +888,10 @@ public sealed class Global : MonoBehaviour, IInteractiveObjectListener
             {
                 inGameData.UnlockSkill(skillProfile.name);
             }
+            foreach (var skillProfile in UnlockedSkills)
+            {
+                AchievementController.Instance.OnSkillOppened();
+            }
 
             //Сохраняем прогресс, если новый счет больше старого
             if (oldScore < CurrentScore)

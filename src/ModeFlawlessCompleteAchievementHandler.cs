@@ -63,7 +63,7 @@ public class ModeFlawlessCompleteAchievementHandler : AchievementHandlerBase<Mod
                 break;
         }//switch
 
-        if (!isRightGameMode)
+        if (!isRightGameMode || EnemySpawner.Instance == null || EnemySpawner.Instance.CurrentLevelScenario == null)
             return;
 
         var health = Global.Instance.Character.Health;

@@ -57,7 +57,9 @@ public class OpenSkillAchiementHandler : AchievementHandlerBase<OpenSkillAchieme
     override public void OnLevelComplete ()
     {
         base.OnLevelComplete ();
-        // This assumes that the spawner and its scenario exist when the level completes.
+        if (EnemySpawner.Instance == null || EnemySpawner.Instance.CurrentLevelScenario == null)
+            return;
+
         var skills = EnemySpawner.Instance.CurrentLevelScenario.CompleteLevelSkills;
         if (skills == null || !skills.Any ())
             return;
