@@ -47,11 +47,6 @@ namespace UnityEngine
       Scenes[name] = build;
     }
 
-    public static IEnumerable<string> SceneNames
-    {
-      get { return SceneOrder; }
-    }
-
     /// <summary>Loads a scene at once, as the player does for the first one.</summary>
     public static void LoadScene(string name)
     {

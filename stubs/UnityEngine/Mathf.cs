@@ -7,7 +7,6 @@ namespace UnityEngine
   {
     public const float PI = (float)Math.PI;
     public const float Deg2Rad = PI / 180f;
-    public const float Rad2Deg = 180f / PI;
 
     public static float Abs(float f) { return Math.Abs(f); }
     public static int Abs(int i) { return Math.Abs(i); }

@@ -115,7 +115,6 @@ namespace UnityEngine
 
   public class Rigidbody2D : Component
   {
-    public bool isKinematic;
   }
 
   public static class Physics
