@@ -29,25 +29,7 @@ public class UIDebugControls : MonoBehaviour
         _activated = false;
     }
 
-    /// <summary>
-    /// Opens the panel on its key, or on TapsToOpen taps each within MaxTapInterval of the last.
-    /// </summary>
     void Update()
     {
-        if (_activated)
-            return;
-
-        if (Input.GetMouseButtonDown(0))
-        {
-            _currentTaps = Time.time - _lastTapTime <= MaxTapInterval ? _currentTaps + 1 : 1;
-            _lastTapTime = Time.time;
-        }
-
-        if (Input.GetKeyDown(Key) || _currentTaps >= TapsToOpen)
-        {
-            _currentTaps = 0;
-            _activated = true;
-            NGUITools.SetActiveChildren(gameObject, true);
-        }
     }
 }

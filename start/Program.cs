@@ -3,6 +3,7 @@
 // running), registers a builder per scene, loads the first scene and runs frames, reading the commands
 // of ../shared/DESIGN.md ("The start") from standard input.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +23,8 @@ public static class Program
     Engine.DataFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
     Screen.width = 1280;
     Screen.height = 720;
+    // The device's language, as the player reads it: "Russian (Russia)" is Russian; a name that no SystemLanguage has is English.
+    Application.systemLanguage = Enum.TryParse(CultureInfo.CurrentUICulture.EnglishName.Split(' ')[0], out SystemLanguage language) ? language : SystemLanguage.English;
     Engine.QuitRequested = () => _quit = true;
     GameServer server = null;
     if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))

@@ -1,4 +1,4 @@
-// The start's `screen` command: the active dialogs, the running buffs and time warp, the text of every visible
+// The start's `screen` command: the active dialogs, the running buffs and time warp, the labels' font, the text of every visible
 // label, the fill of every part-filled sprite and the level selectors' stars.
 using System;
 using System.Linq;
@@ -17,6 +17,8 @@ public static class Screenshot
     var warp = TimeWarpContoller.Instance;
     if (warp != null && warp.CurrentTimeWarps.Count > 0)
       Console.WriteLine(FormattableString.Invariant($"[screen] time warp: hero x{warp.CharacterTimeWarpFactor:0.00}, enemies x{warp.EnemyTimeWarpFactor:0.00}"));
+    var font = Resources.Load<FontProfile>("DesignData/GUI/FontProfile").ReferenceFont.replacement;
+    if (font != null) Console.WriteLine("[screen] font: " + font.name);
     foreach (var label in Object.FindObjectsOfType<UILabel>().OrderBy(l => l.GetHashCode()))
       if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text) && Drawn(label))
         Console.WriteLine("[screen] " + Path(label.transform) + ": " + label.text.Replace("\n", " / "));

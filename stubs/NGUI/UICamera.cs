@@ -56,10 +56,11 @@ public class UICamera : MonoBehaviour
       currentTouch.delta = target.transform.position - source.transform.position;
       Notify(source, "OnDrag", currentTouch.delta);
       if (onDrag != null) onDrag(source, currentTouch.delta);
-      hoveredObject = currentTouch.current = target;
-      Notify(target, "OnDragOver", source);
-      Notify(target, "OnDragOut", source);
-      Notify(target, "OnDrop", source);
+      var surface = Hit(target) ? target : null;
+      hoveredObject = currentTouch.current = surface;
+      Notify(surface, "OnDragOver", source);
+      Notify(surface, "OnDragOut", source);
+      Notify(surface, "OnDrop", source);
       Notify(source, "OnDragEnd", null);
       Press(source, false);
     }
@@ -72,9 +73,15 @@ public class UICamera : MonoBehaviour
 
   private static bool Takes(GameObject go)
   {
-    if (go == null || !go.activeInHierarchy) return false;
+    if (!Hit(go)) return false;
     var button = go.GetComponent<UIButton>();
     return button == null || button.isEnabled;
+  }
+
+  /// <summary>NGUI's raycast skips an object whose collider is switched off.</summary>
+  private static bool Hit(GameObject go)
+  {
+    return go != null && go.activeInHierarchy && (go.collider == null || go.collider.enabled);
   }
 
   private static void Begin(GameObject go)

@@ -18,15 +18,19 @@ public class SettingsTests
   }
 
   [Fact]
-  public void TheDebugPanelsLanguageButtonSwitchesTheLabelsToRussianAndBack()
+  public void TheLabelsAndTheFontFollowTheMachinesLanguage()
   {
     using (var start = new StartRunner())
     {
-      var output = start.Run("frames 12", "click Play", "frames 2", "key Asterisk", "click SwitchLanguage", "screen",
-        "click SwitchLanguage", "screen").Split("> click SwitchLanguage");
+      start.Environment["LANG"] = start.Environment["LC_ALL"] = "ru_RU.UTF-8";
+      var russian = start.Run("frames 12", "click Play", "frames 2", "screen");
+      start.Environment["LANG"] = start.Environment["LC_ALL"] = "en_US.UTF-8";
+      var english = start.Run("frames 12", "click Play", "frames 2", "screen");
 
-      Assert.Contains("MapGui(Clone)/Settings/Label: Настройки", output[1]);
-      Assert.Contains("MapGui(Clone)/Settings/Label: Settings", output[2]);
+      Assert.Contains("MapGui(Clone)/Settings/Label: Настройки", russian);
+      Assert.Contains("[screen] font: CyrillicFont", russian);
+      Assert.Contains("MapGui(Clone)/Settings/Label: Settings", english);
+      Assert.Contains("[screen] font: LatinFont", english);
     }
   }
 
@@ -35,7 +39,7 @@ public class SettingsTests
   {
     using (var start = new StartRunner())
     {
-      start.Run("frames 12", "click Play", "frames 2", "key Asterisk", "click OpenAll", "frames 2");
+      start.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2", "ep1_level_3", "ep1_level_4", "ep1_level_5", "ep1_level_6");
       var output = start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left",
         "wait 5.33", "tap right", "wait 2.6", "tap left", "wait 0.3", "tap right", "wait 3",
         "tap right", "wait 0.6", "tap right", "wait 0.6", "tap right", "wait 0.1", "tap left",

@@ -4,9 +4,6 @@ using Xunit;
 
 public class SkillTests
 {
-  // The map's debug panel opens every skill.
-  private static readonly string[] OpenAllSkills = { "frames 12", "click Play", "frames 2", "key Asterisk", "click OpenAllSkills", "frames 2" };
-
   // The level dialog's skill selector: the first skill, Internal Reserves, is dragged into the first slot.
   private static readonly string[] ChooseTheSkill =
   {
@@ -14,16 +11,17 @@ public class SkillTests
   };
 
   [Fact]
-  public void TheSelectorsChoiceIsSavedAndShownAgainAfterANewStart()
+  public void TheSelectorsChoiceIsSavedAndShownAgainAfterANewStartAndTheUnboughtSlotTakesNone()
   {
-    using (var start = new StartRunner())
+    using (var start = new StartRunner { OpenedSkills = new[] { "internal_reserves", "ki_strikes" } })
     {
       start.SaveAfterTutorial();
-      start.Run(OpenAllSkills);
-      start.Run(ChooseTheSkill);
+      start.Run(ChooseTheSkill.Take(5).Concat(new[] { "drag SkillIcon(Clone)#3 Slot4", "click Close" }).ToArray());
       var output = start.Run("frames 12", "click Level1", "click SkillsButton", "frames 2", "click Slot1/SkillIcon(Clone)", "screen");
 
-      Assert.Contains("\"Skill0\": \"internal_reserves\"", File.ReadAllText(Path.Combine(start.SaveFolder, "PlayerPrefs.json")));
+      var prefs = File.ReadAllText(Path.Combine(start.SaveFolder, "PlayerPrefs.json"));
+      Assert.Contains("\"Skill0\": \"internal_reserves\"", prefs);
+      Assert.DoesNotContain("ki_strikes", prefs);
       Assert.Contains("SkillSelector(Clone)/Description/Name: Internal Reserves", output);
       Assert.DoesNotContain("Exception", output);
     }
@@ -32,10 +30,9 @@ public class SkillTests
   [Fact]
   public void AChosenSkillChargesWithKillsFiresItsBuffAndChargesAgainWhenItEnds()
   {
-    using (var start = new StartRunner())
+    using (var start = new StartRunner { OpenedSkills = new[] { "internal_reserves" } })
     {
       start.SaveAfterTutorial();
-      start.Run(OpenAllSkills);
       var output = start.Run(ChooseTheSkill.Concat(new[]
       {
         "click Play", "wait 3", "tap left", "wait 5.33", "tap right", "screen", "wait 2.6", "tap left", "screen", "wait 0.3",

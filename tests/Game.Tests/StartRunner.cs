@@ -37,13 +37,17 @@ public sealed class StartRunner : IDisposable
     }
   }
 
+  /// <summary>The skills that SaveAfterTutorial writes as opened.</summary>
+  public string[] OpenedSkills { get; set; } = { };
+
   /// <summary>Writes the save of a player who has left or finished the tutorial (and won the levels named): its progress opens the next level.</summary>
   public void SaveAfterTutorial(string playerId = null, params string[] levelsWon)
   {
     Directory.CreateDirectory(SaveFolder);
     File.WriteAllText(Path.Combine(SaveFolder, "SavedGame.dat"), AESEncryptor.Encrypt("<GameProgress><PlayerProgress PlayerName=\"Player\" PlayerId=\""
       + (playerId ?? Guid.NewGuid().ToString()) + "\"><Progress>" + string.Concat(new[] { "Tutorial" }.Concat(levelsWon)
-        .Select(level => "<LevelProgress LevelName=\"" + level + "\" Score=\"0\" Stars=\"0\" />")) + "</Progress></PlayerProgress></GameProgress>", "GameProgress"));
+        .Select(level => "<LevelProgress LevelName=\"" + level + "\" Score=\"0\" Stars=\"0\" />")) + "</Progress><Skills>"
+      + string.Concat(OpenedSkills.Select(skill => "<Skill SkillName=\"" + skill + "\" />")) + "</Skills></PlayerProgress></GameProgress>", "GameProgress"));
     File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{ \"TutorialComplete\": 1 }");
   }
 
