@@ -100,6 +100,7 @@ public class AchievementController :
         SyncWithGoogle(
             r => {
                 AsyncSaveState(null);
+                CheckOutAchievements(null);
             });
     }
 
@@ -503,6 +504,12 @@ public class AchievementController :
     public void OnNetworkStateChanged(
         SocialNetworkManager.NetworkType networkType, SocialNetworkManager.NetworkState networkState)
     {
+        if (networkType == SocialNetworkManager.NetworkType.InternalNetwork &&
+            networkState == SocialNetworkManager.NetworkState.LoggedIn)
+        {
+            CheckOutAchievements(null);
+            return;
+        }
         if (networkType != SocialNetworkManager.NetworkType.GooglePlay ||
             networkState != SocialNetworkManager.NetworkState.LoggedIn)
         {

@@ -255,7 +255,7 @@ public abstract class AchievementHandlerBase<T> : IAchievementHandler where T : 
         }
         // Local 5 and server 3 stay unsynced so 5 is uploaded later; server 8 is adopted and
         // counts as synced.
-        IsServerSynchronized = counter > mergeCount;
+        IsServerSynchronized = counter < mergeCount;
         counter = Mathf.Max(counter, mergeCount);
         CheckArrive();
     }

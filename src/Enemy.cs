@@ -1335,10 +1335,10 @@ public class Enemy : Unit, IInteractiveObject
 
 	public override void InstantKill(ISceneObject killer)
 	{
+		AchievementController.Instance.OnInstantKill(this);
 		this.RemoveFromInteractiveObjects();
 		base.InstantKill(killer);
 		this.DestroyWeaponIcon();
-		AchievementController.Instance.OnInstantKill(this);
 		MainCharacter mainCharacter = killer as MainCharacter;
 		if (mainCharacter == null)
 		{

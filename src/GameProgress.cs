@@ -232,13 +232,13 @@ public class GameProgress
 			if (levelIdx != 0 && _levelStarsMap.ContainsKey(levelIdx))
 			{
 				List<int> thresholds = _levelStarsMap[levelIdx];
-				// Keeps the index of the last threshold the score reaches, so each list must stay
-				// in bronze, silver, gold order with rising scores. With no thresholds for the
-				// level the result stays 0.
+				// Keeps the count of thresholds up to the last one the score reaches (1 to 3, as
+				// LevelScenario.GetStarsCount), so each list must stay in bronze, silver, gold order
+				// with rising scores. With no thresholds for the level the result stays 0.
 				for (int i = 0; i < thresholds.Count; i++)
 				{
 					if (score >= thresholds[i])
-						starsCount = i;
+						starsCount = i + 1;
 				}
 			}
 		}

@@ -168,9 +168,8 @@ public class GameServer
         return true;
       case "GetAchievement":
         Dictionary<string, object> achievement;
-        return Find(args[0]).Achievements.TryGetValue((int)args[1], out achievement)
-          ? achievement
-          : new Dictionary<string, object> { { "IsArrived", false }, { "Progress", "" } };
+        if (!Find(args[0]).Achievements.TryGetValue((int)args[1], out achievement)) throw new InvalidOperationException("No achievement " + args[1]);
+        return achievement;
       case "SendGifts":
         var sender = (int)args[0];
         Find(sender);

@@ -51,6 +51,19 @@ public class SkillTests
   }
 
   [Fact]
+  public void TheKatanasFinishingBlowOnTheLevelsLastEnemyIsACriticalDeath()
+  {
+    using (var start = new StartRunner())
+    {
+      start.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2");
+      var level = "146 R 56 L 56 R 4 R 4 R 73 L 55 R 56 L 4 L 4 L 10".Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : "frames " + c);
+      var output = start.Run(new[] { "frames 12", "click Level3", "click Play", "wait 3", "tap left" }.Concat(level).Concat(new[] { "screen" }).ToArray());
+
+      Assert.Contains("buffs: CriticalDeathBuff", output);
+    }
+  }
+
+  [Fact]
   public void ThreeQuickStrikesToTheLeftAreAComboThatRestoresAHeart()
   {
     using (var start = new StartRunner())

@@ -42,7 +42,7 @@ public class SocialTests : IDisposable
       var output = newDevice.Run("frames 12", "wait 1", "click Facebook", "wait 2");
       var save = AESEncryptor.Decrypt(File.ReadAllText(Path.Combine(newDevice.SaveFolder, "SavedGame.dat")), "GameProgress");
 
-      Assert.Contains("LevelName=\"ep1_level_1\" Score=\"570\"", save);
+      Assert.Contains("LevelName=\"ep1_level_1\" Score=\"570\" Stars=\"2\"", save);
       Assert.DoesNotContain("Exception", output);
     }
   }

@@ -11,7 +11,7 @@ public class TutorialTests
         "wait 2", "screen", "tap right", "wait 2", "screen", "wait 10", "screen", "tap left", "wait 2", "screen",
         "tap right", "wait 4", "screen", "tap right", "wait 1", "tap right", "wait 1", "tap right", "wait 4", "screen",
         "tap left", "wait 2", "screen", "tap left", "wait 4", "tap left", "wait 1", "screen", "wait 5", "screen", "wait 2",
-        "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left", "wait 1", "screen", "wait 5", "screen",
+        "tap left", "wait 0.6", "tap left", "wait 0.6", "tap left", "wait 2", "screen", "wait 4", "screen",
         "click Ok", "frames 12", "screen", "wait 2", "screen");
       var second = start.Run("frames 12", "click Play", "frames 12", "screen");
 
@@ -24,6 +24,7 @@ public class TutorialTests
         "TutorialNote(Clone)/Text: This is the map of levels.", "TutorialNote(Clone)/Text: Tap a level, then Play." })
         Assert.Contains(text, output);
       Assert.Contains("Finger(Clone)/Finger", output);
+      Assert.Contains("WeaponCharges(Clone)/TextBackground/Label", output);
       Assert.True(output.IndexOf("Grid/0/Heart") > output.IndexOf("A sub-boss!"));
       Assert.DoesNotContain("Exception", output);
       Assert.Contains("[screen] dialogs: MapGui(Clone)", second);
