@@ -214,8 +214,10 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
             _throwBossCounter = Profile.ThrowBossRoundsCount;
         }
 
-        // Example with 3 types: after the 1st, 2nd and 3rd spawns the bar shows 3/3, 2/3 and 1/3.
-        CombatSceneGuiMap.Instance.SetBossHealth((float)(Profile.BossTypes.Count - _usedBossCount + 1) / (float)Profile.BossTypes.Count);
+        // Example with 3 types: after the 1st, 2nd and 3rd spawns the bar shows 3/3, 2/3 and 0.
+        CombatSceneGuiMap.Instance.SetBossHealth((_usedBossCount == Profile.BossTypes.Count)
+            ? 0
+            : (float)(Profile.BossTypes.Count - _usedBossCount + 1) / (float)Profile.BossTypes.Count);
     }
 
     private void StartIdle()

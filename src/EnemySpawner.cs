@@ -320,7 +320,7 @@ public class EnemySpawner : MonoBehaviour, IInteractiveObjectListener
                 continue;
             spawnEvent.IsSpawned = true;
             needRemove = true;
-            SpawnShooter(spawnEvent.SpawnEvent.EnemyType, spawnEvent.SpawnEvent.SpawnSide, DefenderMode.Instance != null ? DefenderMode.Instance.Profile.EnemyWeaponType : spawnEvent.SpawnEvent.WeaponType);
+            SpawnShooter(spawnEvent.SpawnEvent.EnemyType, spawnEvent.SpawnEvent.SpawnSide, spawnEvent.SpawnEvent.WeaponType);
         }
         // Items are removed after the loop, because the list cannot change during foreach.
         if (needRemove)

@@ -339,7 +339,7 @@ public class LiveController : MonoBehaviour
         {
             UpdateAmuletRestoringNotification();
         }
-        else if (LocalNotificationController.Instance != null)
+        else
         {
             LocalNotificationController.Instance.CancelNotification(LocalNotificationController.NotificationType.AmuletRestored);
         }

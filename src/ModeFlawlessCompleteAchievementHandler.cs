@@ -63,7 +63,7 @@ public class ModeFlawlessCompleteAchievementHandler : AchievementHandlerBase<Mod
                 break;
         }//switch
 
-        if (!isRightGameMode || EnemySpawner.Instance == null || EnemySpawner.Instance.CurrentLevelScenario == null)
+        if (!isRightGameMode)
             return;
 
         var health = Global.Instance.Character.Health;

@@ -57,9 +57,7 @@ public class OpenSkillAchiementHandler : AchievementHandlerBase<OpenSkillAchieme
     override public void OnLevelComplete ()
     {
         base.OnLevelComplete ();
-        if (EnemySpawner.Instance == null || EnemySpawner.Instance.CurrentLevelScenario == null)
-            return;
-
+        // This assumes that the spawner and its scenario exist when the level completes.
         var skills = EnemySpawner.Instance.CurrentLevelScenario.CompleteLevelSkills;
         if (skills == null || !skills.Any ())
             return;

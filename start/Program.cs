@@ -1,7 +1,7 @@
 // The start: what the Unity player does for this game, and no more. It sets the data folder, the save
 // folder and the screen, starts the game server stand-in (unless GAME_SERVER_URL points at one already
 // running), registers a builder per scene, loads the first scene and runs frames, reading the commands
-// of ../shared/DESIGN.md ("The start") from standard input.
+// that the README lists from standard input.
 using System;
 using System.Globalization;
 using System.IO;

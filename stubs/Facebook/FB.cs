@@ -5,7 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 public enum HttpMethod
@@ -29,7 +30,7 @@ public class FBResult
 public static class FB
 {
   private static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
-  private static JsonElement _player;
+  private static JToken _player;
 
   public static string AppId
   {
@@ -110,43 +111,42 @@ public static class FB
     callback(Answer(new { to = ids }));
   }
 
-  private static JsonElement[] Players()
+  private static JToken[] Players()
   {
     var file = Path.Combine(Path.GetDirectoryName(typeof(FB).Assembly.Location), "FacebookPlayers.json");
-    return JsonDocument.Parse(File.ReadAllText(file)).RootElement.GetProperty("players").EnumerateArray().ToArray();
+    return JObject.Parse(File.ReadAllText(file))["players"].ToArray();
   }
 
   private static User[] Friends()
   {
-    var ids = _player.GetProperty("friends").EnumerateArray().Select(f => f.GetString()).ToList();
+    var ids = _player["friends"].Select(f => (string)f).ToList();
     return Players().Where(p => ids.Contains(Id(p))).Select(Profile).ToArray();
   }
 
-  private static User Profile(JsonElement player)
+  private static User Profile(JToken player)
   {
-    JsonElement installed;
     return new User
     {
       id = Id(player),
       name = Name(player),
-      installed = !player.TryGetProperty("installed", out installed) || installed.GetBoolean(),
+      installed = player["installed"] == null || (bool)player["installed"],
       picture = new { data = new { url = string.Empty } }
     };
   }
 
-  private static string Id(JsonElement player)
+  private static string Id(JToken player)
   {
-    return player.GetProperty("id").GetString();
+    return (string)player["id"];
   }
 
-  private static string Name(JsonElement player)
+  private static string Name(JToken player)
   {
-    return player.GetProperty("name").GetString();
+    return (string)player["name"];
   }
 
   private static FBResult Answer(object value)
   {
-    return new FBResult(JsonSerializer.Serialize(value));
+    return new FBResult(JsonConvert.SerializeObject(value));
   }
 
   private class User

@@ -1,6 +1,8 @@
-// Stand-in for the MiniJSON parser that the Facebook SDK ships, under both names that src uses; System.Text.Json parses.
+// Stand-in for the MiniJSON parser that the Facebook SDK ships, under both names that src uses; Newtonsoft.Json parses.
+using System.IO;
 using System.Linq;
-using System.Text.Json;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Facebook.MiniJSON
 {
@@ -11,32 +13,35 @@ namespace Facebook.MiniJSON
     {
       try
       {
-        using (var document = JsonDocument.Parse(json))
-          return Convert(document.RootElement);
+        // Strings stay strings, dates among them; text after the value is bad input.
+        using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
+        {
+          var value = JToken.ReadFrom(reader);
+          return reader.Read() ? null : Convert(value);
+        }
       }
-      catch (JsonException)
+      catch (JsonReaderException)
       {
         return null;
       }
     }
 
-    private static object Convert(JsonElement element)
+    private static object Convert(JToken token)
     {
-      long number;
-      switch (element.ValueKind)
+      switch (token.Type)
       {
-        case JsonValueKind.Object:
-          return element.EnumerateObject().ToDictionary(p => p.Name, p => Convert(p.Value));
-        case JsonValueKind.Array:
-          return element.EnumerateArray().Select(Convert).ToList();
-        case JsonValueKind.String:
-          return element.GetString();
-        case JsonValueKind.Number:
-          return element.TryGetInt64(out number) ? number : (object)element.GetDouble();
-        case JsonValueKind.True:
-          return true;
-        case JsonValueKind.False:
-          return false;
+        case JTokenType.Object:
+          return ((JObject)token).Properties().ToDictionary(p => p.Name, p => Convert(p.Value));
+        case JTokenType.Array:
+          return token.Select(Convert).ToList();
+        case JTokenType.String:
+          return (string)token;
+        case JTokenType.Integer:
+          return (long)token;
+        case JTokenType.Float:
+          return (double)token;
+        case JTokenType.Boolean:
+          return (bool)token;
         default:
           return null;
       }

@@ -19,7 +19,7 @@ public class GameServer
   {
     /// <summary>By network: IG (the game's own id), FB, GP, GC.</summary>
     public readonly Dictionary<string, string> NetworkIds = new Dictionary<string, string>();
-    public int Score, LastLevelId, Lives, Keys;
+    public int LastLevelId, Keys;
     public readonly Dictionary<int, int> Levels = new Dictionary<int, int>();
     public readonly HashSet<string> Skills = new HashSet<string>();
     public readonly Dictionary<int, Dictionary<string, object>> Achievements = new Dictionary<int, Dictionary<string, object>>();
@@ -142,9 +142,7 @@ public class GameServer
         return Find(args[0]).NetworkIds.TryGetValue(network, out networkId) ? networkId : "";
       case "SetProgress":
         var user = Find(args[0]);
-        user.Score = (int)args[1];
         user.LastLevelId = (int)args[2];
-        user.Lives = (int)args[3];
         return true;
       case "GetProgress":
         user = Find(args[0]);

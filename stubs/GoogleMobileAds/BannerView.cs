@@ -1,5 +1,5 @@
 // Stand-in for the AdMob plug-in: the banner API and its Android clients; a banner loads at once and reports it,
-// and show, hide and destroy keep its state and are logged.
+// and show, hide and destroy are logged.
 using System;
 using GoogleMobileAds.Common;
 using UnityEngine;
@@ -118,9 +118,6 @@ namespace GoogleMobileAds.Android
       _listener = listener;
     }
 
-    public bool Shown { get; private set; }
-    public bool Destroyed { get; private set; }
-
     public void CreateBannerView(string adUnitId, AdSize adSize, AdPosition position)
     {
       Debug.Log("[Ads] banner " + _id + " for " + adUnitId + " at the " + position);
@@ -129,27 +126,22 @@ namespace GoogleMobileAds.Android
     /// <summary>A loaded banner shows until it is hidden, as AdMob's do.</summary>
     public void LoadAd(AdRequest request)
     {
-      Shown = true;
       Debug.Log("[Ads] banner " + _id + " loaded");
       _listener.FireAdLoaded();
     }
 
     public void ShowBannerView()
     {
-      Shown = true;
       Debug.Log("[Ads] banner " + _id + " shown");
     }
 
     public void HideBannerView()
     {
-      Shown = false;
       Debug.Log("[Ads] banner " + _id + " hidden");
     }
 
     public void DestroyBannerView()
     {
-      Shown = false;
-      Destroyed = true;
       Debug.Log("[Ads] banner " + _id + " destroyed");
     }
   }

@@ -34,5 +34,17 @@ public static class UnbiasedTime
     _start = new DateTime(Math.Max(DateTime.UtcNow.Ticks, last), DateTimeKind.Utc);
     _startTime = Time.unscaledTime;
     _lastKept = _start.Ticks;
+    var keeper = new GameObject("UnbiasedTime");
+    UnityEngine.Object.DontDestroyOnLoad(keeper);
+    keeper.AddComponent<Keeper>();
+  }
+
+  /// <summary>Keeps the time as the game quits, so that the next start goes on from there.</summary>
+  private class Keeper : MonoBehaviour
+  {
+    private void OnApplicationQuit()
+    {
+      PlayerPrefs.SetString(LastTimeKey, UtcNow.Ticks.ToString());
+    }
   }
 }

@@ -60,7 +60,6 @@ namespace UnityEngine
     public static void OpenURL(string url)
     {
       Debug.Log("Application.OpenURL " + url);
-      if (Engine.UrlOpened != null) Engine.UrlOpened(url);
     }
 
     public static void Quit()

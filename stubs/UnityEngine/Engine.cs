@@ -36,8 +36,7 @@ namespace UnityEngine
     /// <summary>Where the log goes; the console unless the host says otherwise.</summary>
     public static Action<string> Output { get; set; } = Console.WriteLine;
 
-    /// <summary>Application.OpenURL and Application.Quit, reported to the host.</summary>
-    public static Action<string> UrlOpened { get; set; }
+    /// <summary>Application.Quit, reported to the host.</summary>
     public static Action QuitRequested { get; set; }
 
     /// <summary>Registers the builder of a scene; the order of registration is the build order.</summary>
@@ -136,11 +135,6 @@ namespace UnityEngine
     internal static int SceneIndex(string name)
     {
       return SceneOrder.IndexOf(name);
-    }
-
-    internal static bool HasScene(string name)
-    {
-      return Scenes.ContainsKey(name);
     }
 
     internal static void LoadLevelAtEndOfFrame(string name)

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: Resources, reading the JSON data files and text assets of the data folder
-// (../../../shared/DESIGN.md, "Data files"); an asset loaded twice is the same object.
+// Stand-in for the Unity engine: Resources, reading the JSON data files and text assets of the data folder;
+// an asset loaded twice is the same object.
 using System;
 using System.Collections.Generic;
 using System.IO;

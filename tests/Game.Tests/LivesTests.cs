@@ -20,6 +20,18 @@ public class LivesTests
   }
 
   [Fact]
+  public void TheDayBetweenTwoAsksForALifeGoesOnFromWhereTheLastStartQuit()
+  {
+    using (var start = new StartRunner())
+    {
+      start.Run("frames 12", "wait 1", "click Facebook", "wait 1", "click Play", "frames 2", "click Medal", "frames 2", "click AskFriends", "wait 600");
+      var output = start.Run("frames 12", "click Play", "frames 2", "click Medal", "frames 2", "screen");
+
+      Assert.Contains("HealthShop(Clone)/AskFriends/Time/Label: 23:49", output);
+    }
+  }
+
+  [Fact]
   public void APaidPackAddsItsLivesAndTheyAreKept()
   {
     using (var start = new StartRunner())

@@ -54,7 +54,7 @@ public sealed class StartRunner : IDisposable
   /// <summary>Runs the start in this process (so that a test's own call, such as a paid purchase, reaches it), on its own game server.</summary>
   public string RunInProcess(params string[] commands)
   {
-    var (input, output) = (Console.In, Console.Out);
+    var (input, output, url) = (Console.In, Console.Out, System.Environment.GetEnvironmentVariable("GAME_SERVER_URL"));
     var log = new StringWriter();
     System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
     Console.SetIn(new StringReader(string.Join("\n", commands)));
@@ -67,6 +67,7 @@ public sealed class StartRunner : IDisposable
     {
       Console.SetIn(input);
       Console.SetOut(output);
+      System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
       foreach (var t in Object.FindObjectsOfType<Transform>()) if (t && t.parent == null) Object.DestroyImmediate(t.gameObject);
     }
     return log.ToString();

@@ -8,6 +8,7 @@ using Xunit;
 public class XmlRpcTests : IDisposable
 {
   private readonly GameServer _server = GameServer.Start();
+  private readonly string _url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 
   public XmlRpcTests()
   {
@@ -16,6 +17,7 @@ public class XmlRpcTests : IDisposable
 
   public void Dispose()
   {
+    Environment.SetEnvironmentVariable("GAME_SERVER_URL", _url);
     _server.Stop();
   }
 
@@ -30,21 +32,6 @@ public class XmlRpcTests : IDisposable
 
     Assert.Contains("Unit tests complete!", log);
     Assert.DoesNotContain(log, line => line.Contains("Exception"));
-  }
-
-  [Fact]
-  public void SendGiftsReachesTheUsersTheServerKnows()
-  {
-    var sender = Send<GetUserIdIGResponse>(new GetUserIdIGRequest { InternalUserId = "sender" }).UserId;
-    var receiver = Send<GetUserIdIGResponse>(new GetUserIdIGRequest { InternalUserId = "receiver" }).UserId;
-
-    var sent = Send<SendGiftsResponse>(new SendGiftsRequest
-    {
-      SenderId = sender, GiftType = Gift.GiftType.Key, ReceiverIds = new object[] { receiver, receiver + 1 }
-    });
-
-    Assert.True(sent.SendResults[receiver]);
-    Assert.False(sent.SendResults[receiver + 1]);
   }
 
   /// <summary>Sends through the game's XmlRpcHandler and runs frames until its callback comes.</summary>

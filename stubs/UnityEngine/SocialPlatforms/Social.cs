@@ -1,9 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.SocialPlatforms, the sign-in service that the Google Play
 // Games plug-in plugs into. Its local user authenticates as a local player whose id, name and friends
 // come from LocalPlayers.json beside it (the environment variable SIGNIN_PLAYER picks one by index);
-// reported scores and achievement progress are recorded and logged, and nothing is shown.
+// reported scores and achievement progress are logged, and nothing is shown.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -77,7 +76,7 @@ namespace UnityEngine.SocialPlatforms
     }
   }
 
-  /// <summary>The local platform: it records what is reported to it.</summary>
+  /// <summary>The local platform: it logs what is reported to it.</summary>
   public class Local : ISocialPlatform
   {
     private readonly LocalUser _user = new LocalUser();
@@ -86,9 +85,6 @@ namespace UnityEngine.SocialPlatforms
     {
       get { return _user; }
     }
-
-    public Dictionary<string, long> Scores { get; } = new Dictionary<string, long>();
-    public Dictionary<string, double> Achievements { get; } = new Dictionary<string, double>();
 
     internal static JArray Players()
     {
@@ -113,7 +109,6 @@ namespace UnityEngine.SocialPlatforms
     public void ReportScore(long score, string board, Action<bool> callback)
     {
       var ok = _user.authenticated;
-      if (ok) Scores[board] = score;
       Debug.Log("[Social] report score " + score + " to " + board + (ok ? "" : ": not authenticated"));
       callback(ok);
     }
@@ -121,7 +116,6 @@ namespace UnityEngine.SocialPlatforms
     public void ReportProgress(string achievementID, double progress, Action<bool> callback)
     {
       var ok = _user.authenticated;
-      if (ok) Achievements[achievementID] = progress;
       Debug.Log("[Social] report progress " + progress + " of " + achievementID + (ok ? "" : ": not authenticated"));
       callback(ok);
     }
