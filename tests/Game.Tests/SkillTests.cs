@@ -56,8 +56,9 @@ public class SkillTests
     using (var start = new StartRunner())
     {
       start.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2");
-      var level = "146 R 56 L 56 R 4 R 4 R 73 L 55 R 56 L 4 L 4 L 10".Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : "frames " + c);
-      var output = start.Run(new[] { "frames 12", "click Level3", "click Play", "wait 3", "tap left" }.Concat(level).Concat(new[] { "screen" }).ToArray());
+      // Level 3 to its last blow, then a third of a second.
+      var level = AchievementTests.LevelThree.Take(AchievementTests.LevelThree.Length - 1);
+      var output = start.Run(new[] { "frames 12", "click Level3", "click Play", "wait 3", "tap left" }.Concat(level).Concat(new[] { "frames 10", "screen" }).ToArray());
 
       Assert.Contains("buffs: CriticalDeathBuff", output);
     }
