@@ -49,7 +49,14 @@ namespace UnityEngine
 
   public static class Random
   {
-    private static readonly System.Random Source = new System.Random();
+    // RANDOM_SEED, when set, seeds the draws, so that runs on the same commands end alike; else the clock does.
+    private static System.Random Source = int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out var seed)
+      ? new System.Random(seed) : new System.Random();
+
+    public static void InitState(int seed)
+    {
+      Source = new System.Random(seed);
+    }
 
     public static float value
     {

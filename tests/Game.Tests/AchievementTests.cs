@@ -5,7 +5,7 @@ using Xunit;
 public class AchievementTests
 {
   // Level 3's five enemies killed with the katana that the first one drops.
-  internal static readonly string[] LevelThree = "146 R 56 L 56 R 4 R 4 R 73 L 55 R 56 L 4 L 4 L 60".Split(' ')
+  internal static readonly string[] LevelThree = "146 R 56 L 56 R 2 R 2 R 2 R 94 L 56 R 57 L 2 L 2 L 60".Split(' ')
     .Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : "frames " + c).ToArray();
 
   [Fact]

@@ -15,7 +15,7 @@ public class ModeTests
   }
 
   [Theory]
-  [InlineData("Level3", "146 R 56 L 56 R 4 R 4 R 73 L 55 R 56 L 4 L 4 L 60", "Won level / ep1_level_3", "Score/Label: 2400")]
+  [InlineData("Level3", "146 R 56 L 56 R 2 R 2 R 2 R 94 L 56 R 57 L 2 L 2 L 60", "Won level / ep1_level_3", "Score/Label: 2400")]
   [InlineData("Level4", "150 R 58 L 58 R 56 L 59 R 56 L 60", "Won level / ep1_level_4", "Health/Grid/4/Heart")]
   [InlineData("Level5", "157 R 83 L 69 R 4 R 4 R 69 L 74 R 65 L 4 L 4 L 4 L 4 L 60", "Won level / ep1_level_5", "EnemyCounter/Label: 0")]
   [InlineData("Level6", "227 R 4 R 4 R 44 R 4 R 4 R 44 R 4 R 4 R 60", "Won level / ep1_level_6", "Score/Label: 1500")]

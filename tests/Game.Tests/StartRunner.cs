@@ -15,8 +15,11 @@ public sealed class StartRunner : IDisposable
   /// <summary>The save folder, kept across the runs of one test.</summary>
   public string SaveFolder { get; } = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+  /// <summary>The seed of the engine's Random in every run, so that a run on the same commands ends alike.</summary>
+  private const int Seed = 1;
+
   /// <summary>Environment variables for the runs (GAME_SERVER_URL, SIGNIN_PLAYER, ...).</summary>
-  public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
+  public Dictionary<string, string> Environment { get; } = new Dictionary<string, string> { ["RANDOM_SEED"] = Seed.ToString() };
 
   /// <summary>Runs the start on these commands and returns what it printed.</summary>
   public string Run(params string[] commands)
@@ -59,6 +62,7 @@ public sealed class StartRunner : IDisposable
     System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
     Console.SetIn(new StringReader(string.Join("\n", commands)));
     Console.SetOut(log);
+    UnityEngine.Random.InitState(Seed);
     try
     {
       Program.Main(new[] { "--data", SaveFolder });
