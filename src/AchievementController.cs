@@ -286,8 +286,8 @@ public class AchievementController :
                 if (info.NoErrors && info.Response is GetAchievementResponse) {
                     achievement.IsServerSynchronized = true;
                     GetAchievementResponse response = info.Response as GetAchievementResponse;
-                    // Assigning the server value here can also clear an arrived flag set locally.
-                    achievement.IsArrived = response.IsArrived;
+                    // OR-ing means the server can unlock an achievement here but never revoke it.
+                    achievement.IsArrived |= response.IsArrived;
                     achievement.MergeServerProgress(response.Progress);
                 }
                 achievements.RemoveFirst();

@@ -71,7 +71,7 @@ public class FlawlessLevelCompleteAchievementHandler : AchievementHandlerBase<Fl
 
     override public void MergeServerProgress (string progress)
     {
-        var count = _completeLevels.Count;
+        var count = ParseIntSequence (progress).Distinct ().Count ();
         // The server copy is merged as a union, so levels known only to the server or only locally
         // are both kept.
         _completeLevels.UnionWith (ParseIntSequence (progress));

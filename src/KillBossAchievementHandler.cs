@@ -52,9 +52,13 @@ public class KillBossAchievementHandler : AchievementHandlerBase<BossKillAchieve
     override public void MergeServerProgress (string progress)
     {
         var count = _completeBossLevels.Count;
-        _completeBossLevels.UnionWith (ParseIntSequence (progress));
+        var serverLevels = ParseIntSequence (progress);
+        _completeBossLevels.UnionWith (serverLevels);
+        // Levels that the server lacks are flagged for upload.
+        if (_completeBossLevels.Count > serverLevels.Distinct ().Count ())
+            IsServerSynchronized = false;
 
-        // When the server adds nothing new, the goal and sync state are left untouched.
+        // When the server adds nothing new, the goal is left untouched.
         if (count == _completeBossLevels.Count)
             return;
 

@@ -33,8 +33,12 @@ public class OpenSkillAchiementHandler : AchievementHandlerBase<OpenSkillAchieme
     override public void MergeServerProgress (string progress)
     {
         var count = _oppenedSkills.Count;
+        var serverSkills = ParseIntSequence (progress);
         // The server copy is merged as a union, so skills known to either side survive.
-        _oppenedSkills.UnionWith (ParseIntSequence (progress));
+        _oppenedSkills.UnionWith (serverSkills);
+        // Skills that the server lacks are flagged for upload.
+        if (_oppenedSkills.Count > serverSkills.Distinct ().Count ())
+            IsServerSynchronized = false;
 
         if (count == _oppenedSkills.Count)
             return;

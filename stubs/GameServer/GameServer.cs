@@ -174,8 +174,10 @@ public class GameServer
         var results = new Dictionary<string, object>();
         foreach (int receiver in (List<object>)args[2])
         {
-          results[receiver.ToString()] = _users.ContainsKey(receiver);
-          if (!_users.ContainsKey(receiver)) continue;
+          // The game's own rule (GiftController.CheckSentGifts): a key from one sender to one receiver once, a life once a day.
+          results[receiver.ToString()] = _users.ContainsKey(receiver) && !_gifts.Any(g => g.SenderId == sender && g.ReceiverId == receiver
+            && g.Type == (int)args[1] && (g.Type == KeyGift || (DateTime.UtcNow - g.SentDate).Days < 1));
+          if (!(bool)results[receiver.ToString()]) continue;
           _gifts.Add(new Gift { Id = _gifts.Count + 1, Type = (int)args[1], SenderId = sender, ReceiverId = receiver, SentDate = DateTime.UtcNow });
           if ((int)args[1] == KeyGift) _users[receiver].Keys++;
         }

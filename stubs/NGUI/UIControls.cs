@@ -62,11 +62,26 @@ public class UIToggle : MonoBehaviour
   }
 }
 
-/// <summary>An item dragged onto another object is put under it.</summary>
+/// <summary>Marks an object that takes dropped items.</summary>
+public class UIDragDropContainer : MonoBehaviour
+{
+}
+
+/// <summary>An item dropped on a UIDragDropContainer, or on an object under one, is put under the container;
+/// dropped elsewhere, it goes back under the parent it had when the drag began.</summary>
 public class UIDragDropItem : MonoBehaviour
 {
+  private Transform _parent;
+
+  private void OnDragStart()
+  {
+    _parent = transform.parent;
+  }
+
   private void OnDragEnd()
   {
-    if (enabled && UICamera.hoveredObject != null) transform.parent = UICamera.hoveredObject.transform;
+    if (!enabled) return;
+    var container = NGUITools.FindInParents<UIDragDropContainer>(UICamera.hoveredObject);
+    transform.parent = container != null ? container.transform : _parent;
   }
 }

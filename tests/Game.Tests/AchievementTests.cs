@@ -5,8 +5,17 @@ using Xunit;
 public class AchievementTests
 {
   // Level 3's five enemies killed with the katana that the first one drops.
-  internal static readonly string[] LevelThree = "146 R 56 L 56 R 2 R 2 R 2 R 94 L 56 R 57 L 2 L 2 L 60".Split(' ')
-    .Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : "frames " + c).ToArray();
+  internal static readonly string[] LevelThree = Script("146 R 56 L 56 R 2 R 2 R 2 R 94 L 56 R 57 L 2 L 2 L 60");
+
+  // Level 3 on the maps that four and five levels won open (the map draws from Random per level), and level 5 (ModeTests' script).
+  private static readonly string[] LevelThreeAfterFour = Script("146 R 2 R 73 L 56 R 2 R 2 R 77 L 56 R 57 L 2 L 2 L 2 L 60");
+  private static readonly string[] LevelThreeAfterFive = Script("146 R 2 R 73 L 2 L 73 R 2 R 2 R 2 R 96 L 56 R 2 R 74 L 2 L 2 L 2 L 60");
+  private static readonly string[] LevelFive = Script("157 R 83 L 69 R 4 R 4 R 69 L 74 R 65 L 4 L 4 L 4 L 4 L 60");
+
+  private static string[] Script(string script)
+  {
+    return script.Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : "frames " + c).ToArray();
+  }
 
   [Fact]
   public void WeaponKillsInLevelThreeUnlockAnAchievementThatIsSavedAndANewStartReportsAtLogIn()
@@ -48,17 +57,21 @@ public class AchievementTests
     using (var newDevice = new StartRunner())
     {
       device.Environment["GAME_SERVER_URL"] = newDevice.Environment["GAME_SERVER_URL"] = server.Url;
-      device.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2");
+      device.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2", "ep1_level_3", "ep1_level_4");
       device.Run(new[] { "frames 12", "wait 1", "click Facebook", "wait 1", "click Level3", "click Play", "wait 3", "tap left" }
-        .Concat(LevelThree).Concat(new[] { "wait 6" }).ToArray());
-      // A second win adds a second critical death to the counter that the server already holds.
-      device.Run(new[] { "frames 12", "wait 1", "click Level3", "click Play", "wait 3", "tap left" }.Concat(LevelThree).Concat(new[] { "wait 6" }).ToArray());
+        .Concat(LevelThreeAfterFour).Concat(new[] { "wait 6" }).ToArray());
+      // Level 5 opens a skill: OpenSkill is reached where the server holds a copy not reached.
+      device.Run(new[] { "frames 12", "wait 1", "click Level5", "click Play", "wait 3", "tap left" }.Concat(LevelFive).Concat(new[] { "wait 6" }).ToArray());
+      // A second win of level 3 adds five critical deaths to the two that the server already holds.
+      device.Run(new[] { "frames 12", "wait 1", "click Level3", "click Play", "wait 3", "tap left" }.Concat(LevelThreeAfterFive).Concat(new[] { "wait 6" }).ToArray());
       newDevice.Run("frames 12", "wait 1", "click Facebook", "wait 6");
       server.Stop();
 
       Assert.Contains("Name=\"KilledByWeapon\" IsArrived=\"True\" IsGoogleSynchronized=\"False\" IsServerSynchronized=\"True\"", Achievements(device));
+      Assert.Contains("Name=\"OpenSkill\" IsArrived=\"True\" IsGoogleSynchronized=\"False\" IsServerSynchronized=\"True\"", Achievements(device));
       Assert.Contains("Name=\"KilledByWeapon\" IsArrived=\"True\"", Achievements(newDevice));
-      Assert.Contains("CriticalDeathsCount=\"2\"", Achievements(newDevice));
+      Assert.Contains("CriticalDeathsCount=\"7\"", Achievements(newDevice));
+      Assert.Contains("Name=\"OpenSkill\" IsArrived=\"True\"", Achievements(newDevice));
     }
   }
 
