@@ -71,10 +71,11 @@ public class FlawlessLevelCompleteAchievementHandler : AchievementHandlerBase<Fl
 
     override public void MergeServerProgress (string progress)
     {
-        var count = ParseIntSequence (progress).Distinct ().Count ();
+        var serverLevels = ParseIntSequence (progress);
+        var count = serverLevels.Distinct ().Count ();
         // The server copy is merged as a union, so levels known only to the server or only locally
         // are both kept.
-        _completeLevels.UnionWith (ParseIntSequence (progress));
+        _completeLevels.UnionWith (serverLevels);
 
         // If the server lacked some local levels, the union grows and the merged result must be
         // sent back.

@@ -175,9 +175,10 @@ public class GameServer
         foreach (int receiver in (List<object>)args[2])
         {
           // The game's own rule (GiftController.CheckSentGifts): a key from one sender to one receiver once, a life once a day.
-          results[receiver.ToString()] = _users.ContainsKey(receiver) && !_gifts.Any(g => g.SenderId == sender && g.ReceiverId == receiver
+          var sent = _users.ContainsKey(receiver) && !_gifts.Any(g => g.SenderId == sender && g.ReceiverId == receiver
             && g.Type == (int)args[1] && (g.Type == KeyGift || (DateTime.UtcNow - g.SentDate).Days < 1));
-          if (!(bool)results[receiver.ToString()]) continue;
+          results[receiver.ToString()] = sent;
+          if (!sent) continue;
           _gifts.Add(new Gift { Id = _gifts.Count + 1, Type = (int)args[1], SenderId = sender, ReceiverId = receiver, SentDate = DateTime.UtcNow });
           if ((int)args[1] == KeyGift) _users[receiver].Keys++;
         }

@@ -4,18 +4,12 @@ using Xunit;
 
 public class AchievementTests
 {
-  // Level 3's five enemies killed with the katana that the first one drops.
-  internal static readonly string[] LevelThree = Script("146 R 56 L 56 R 2 R 2 R 2 R 94 L 56 R 57 L 2 L 2 L 60");
+  internal static readonly string[] LevelThree = StartRunner.Script(ModeTests.LevelThree);
 
-  // Level 3 on the maps that four and five levels won open (the map draws from Random per level), and level 5 (ModeTests' script).
-  private static readonly string[] LevelThreeAfterFour = Script("146 R 2 R 73 L 56 R 2 R 2 R 77 L 56 R 57 L 2 L 2 L 2 L 60");
-  private static readonly string[] LevelThreeAfterFive = Script("146 R 2 R 73 L 2 L 73 R 2 R 2 R 2 R 96 L 56 R 2 R 74 L 2 L 2 L 2 L 60");
-  private static readonly string[] LevelFive = Script("157 R 83 L 69 R 4 R 4 R 69 L 74 R 65 L 4 L 4 L 4 L 4 L 60");
-
-  private static string[] Script(string script)
-  {
-    return script.Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : "frames " + c).ToArray();
-  }
+  // Level 3 on the maps that four and five levels won open (the map draws from Random per level), and level 5.
+  private static readonly string[] LevelThreeAfterFour = StartRunner.Script("146 R 2 R 73 L 56 R 2 R 2 R 77 L 56 R 57 L 2 L 2 L 2 L 60");
+  private static readonly string[] LevelThreeAfterFive = StartRunner.Script("146 R 2 R 73 L 2 L 73 R 2 R 2 R 2 R 96 L 56 R 2 R 74 L 2 L 2 L 2 L 60");
+  private static readonly string[] LevelFive = StartRunner.Script(ModeTests.LevelFive);
 
   [Fact]
   public void WeaponKillsInLevelThreeUnlockAnAchievementThatIsSavedAndANewStartReportsAtLogIn()

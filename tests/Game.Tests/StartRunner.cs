@@ -21,6 +21,12 @@ public sealed class StartRunner : IDisposable
   /// <summary>Environment variables for the runs (GAME_SERVER_URL, SIGNIN_PLAYER, ...).</summary>
   public Dictionary<string, string> Environment { get; } = new Dictionary<string, string> { ["RANDOM_SEED"] = Seed.ToString() };
 
+  /// <summary>A level's script as commands: L and R are taps, screen is itself, a number is that many frames.</summary>
+  public static string[] Script(string script)
+  {
+    return script.Split(' ').Select(c => c == "L" ? "tap left" : c == "R" ? "tap right" : c == "screen" ? c : "frames " + c).ToArray();
+  }
+
   /// <summary>Runs the start on these commands and returns what it printed.</summary>
   public string Run(params string[] commands)
   {
