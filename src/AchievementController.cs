@@ -284,8 +284,9 @@ public class AchievementController :
             (info) => {
                 // continue to sync achievements if error occurred
                 if (info.NoErrors && info.Response is GetAchievementResponse) {
-                    achievement.IsServerSynchronized = true;
                     GetAchievementResponse response = info.Response as GetAchievementResponse;
+                    // A local arrival that the server lacks stays unsynced, so it is uploaded.
+                    achievement.IsServerSynchronized = response.IsArrived || !achievement.IsArrived;
                     // OR-ing means the server can unlock an achievement here but never revoke it.
                     achievement.IsArrived |= response.IsArrived;
                     achievement.MergeServerProgress(response.Progress);

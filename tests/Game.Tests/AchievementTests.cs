@@ -6,10 +6,11 @@ public class AchievementTests
 {
   internal static readonly string[] LevelThree = StartRunner.Script(ModeTests.LevelThree);
 
-  // Level 3 on the maps that four and five levels won open (the map draws from Random per level), and level 5.
+  // Level 3 on the maps that four and five levels won open (the map draws from Random per level).
   private static readonly string[] LevelThreeAfterFour = StartRunner.Script("146 R 2 R 73 L 56 R 2 R 2 R 77 L 56 R 57 L 2 L 2 L 2 L 60");
   private static readonly string[] LevelThreeAfterFive = StartRunner.Script("146 R 2 R 73 L 2 L 73 R 2 R 2 R 2 R 96 L 56 R 2 R 74 L 2 L 2 L 2 L 60");
-  private static readonly string[] LevelFive = StartRunner.Script(ModeTests.LevelFive);
+  // Level 5 with six misses (taps on a side where nothing stands), as ThunderstormWithMisses asks (its MissCount is 5).
+  private static readonly string[] LevelFiveWithMisses = StartRunner.Script("117 L 8 L 8 L 8 L 46 R 8 R 37 L 8 L 52 R 4 R 4 R 82 L 63 R 58 L 4 L 4 L 4 L 4 L 60");
 
   [Fact]
   public void WeaponKillsInLevelThreeUnlockAnAchievementThatIsSavedAndANewStartReportsAtLogIn()
@@ -54,8 +55,9 @@ public class AchievementTests
       device.SaveAfterTutorial(null, "ep1_level_1", "ep1_level_2", "ep1_level_3", "ep1_level_4");
       device.Run(new[] { "frames 12", "wait 1", "click Facebook", "wait 1", "click Level3", "click Play", "wait 3", "tap left" }
         .Concat(LevelThreeAfterFour).Concat(new[] { "wait 6" }).ToArray());
-      // Level 5 opens a skill: OpenSkill is reached where the server holds a copy not reached.
-      device.Run(new[] { "frames 12", "wait 1", "click Level5", "click Play", "wait 3", "tap left" }.Concat(LevelFive).Concat(new[] { "wait 6" }).ToArray());
+      // Level 5 opens a skill and is won with misses: OpenSkill and ThunderstormWithMisses are reached where the server holds
+      // them not reached.
+      device.Run(new[] { "frames 12", "wait 1", "click Level5", "click Play", "wait 3", "tap left" }.Concat(LevelFiveWithMisses).Concat(new[] { "wait 6" }).ToArray());
       // A second win of level 3 adds five critical deaths to the two that the server already holds.
       device.Run(new[] { "frames 12", "wait 1", "click Level3", "click Play", "wait 3", "tap left" }.Concat(LevelThreeAfterFive).Concat(new[] { "wait 6" }).ToArray());
       newDevice.Run("frames 12", "wait 1", "click Facebook", "wait 6");
@@ -66,6 +68,7 @@ public class AchievementTests
       Assert.Contains("Name=\"KilledByWeapon\" IsArrived=\"True\"", Achievements(newDevice));
       Assert.Contains("CriticalDeathsCount=\"7\"", Achievements(newDevice));
       Assert.Contains("Name=\"OpenSkill\" IsArrived=\"True\"", Achievements(newDevice));
+      Assert.Contains("Name=\"ThunderstormWithMisses\" IsArrived=\"True\"", Achievements(newDevice));
     }
   }
 

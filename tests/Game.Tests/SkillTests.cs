@@ -11,12 +11,12 @@ public class SkillTests
   };
 
   [Fact]
-  public void TheSelectorsChoiceIsSavedAndShownAgainAfterANewStartAndNeitherTheUnboughtSlotNorCloseTakesOne()
+  public void TheSelectorsChoiceIsSavedAndShownAgainAfterANewStartAndNeitherTheUnboughtSlotItsOpenButtonNorCloseTakesOne()
   {
     using (var start = new StartRunner { OpenedSkills = new[] { "internal_reserves", "ki_strikes" } })
     {
       start.SaveAfterTutorial();
-      start.Run(ChooseTheSkill.Take(5).Concat(new[] { "drag SkillIcon(Clone)#3 Slot4", "drag SkillIcon(Clone)#3 Close", "click Close" }).ToArray());
+      start.Run(ChooseTheSkill.Take(5).Concat(new[] { "drag SkillIcon(Clone)#3 Slot4", "drag SkillIcon(Clone)#3 Open4", "drag SkillIcon(Clone)#3 Close", "click Close" }).ToArray());
       var output = start.Run("frames 12", "click Level1", "click SkillsButton", "frames 2", "click Slot1/SkillIcon(Clone)", "screen");
 
       var prefs = File.ReadAllText(Path.Combine(start.SaveFolder, "PlayerPrefs.json"));
