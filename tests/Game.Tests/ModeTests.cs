@@ -6,7 +6,7 @@ public class ModeTests
 {
   // Level 3's five enemies killed with the katana that the first one drops; level 5 won.
   internal const string LevelThree = "146 R 56 L 56 R 2 R 2 R 2 R 94 L 56 R 57 L 2 L 2 L 60";
-  internal const string LevelFive = "157 R 83 L 69 R 4 R 4 R 69 L 74 R 65 L 4 L 4 L 4 L 4 L 60";
+  private const string LevelFive = "157 R 83 L 69 R 4 R 4 R 69 L 74 R 65 L 4 L 4 L 4 L 4 L 60";
 
   [Fact]
   public void TimedLevelIsLostWhenTheClockRunsOut()
