@@ -56,6 +56,11 @@ public class BackgroundBuilder : MonoBehaviour
             Layers = PrevBackgroundProfile.Layers;
         else
             Layers = new List<LevelBackgroundProfile.Layer>();
+
+        if (PrevBackgroundProfile != null && PrevBackgroundProfile.CustomBackgrounds != null)
+            CustomBackgrounds = PrevBackgroundProfile.CustomBackgrounds;
+        else
+            CustomBackgrounds = new List<LevelBackgroundProfile.CustomBackgroundInfo>();
     }
 
     public void SaveProfile()
