@@ -23,6 +23,8 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 
     private float _idleTimer;
 
+    private bool _broadcastingDestroy;
+
     public BossMode()
     {
     }
@@ -93,7 +95,7 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
 
     public void OnInteractiveObjectDestoyed(IInteractiveObject interactiveObject)
     {
-        if (_waitEventType == WaitEventType.WaitDestroy)
+        if (_waitEventType == WaitEventType.WaitDestroy && !_broadcastingDestroy)
         {
             // The object is already gone, so only the replacement is spawned.
             this.RespawnBoss(interactiveObject, false);
@@ -180,7 +182,15 @@ public class BossMode : GameModeBase<BossModeProfile>, IInteractiveObjectListene
         {
             // Listeners hear of the destroy before the old object leaves the list and the scene,
             // and before the new boss spawns.
-            InteractiveObjectListener.OnInteractiveObjectDestoyed(interactiveObject);
+            _broadcastingDestroy = true;
+            try
+            {
+                InteractiveObjectListener.OnInteractiveObjectDestoyed(interactiveObject);
+            }
+            finally
+            {
+                _broadcastingDestroy = false;
+            }
             Global.Instance.AllInteractiveObjects.Remove(interactiveObject);
             Destroy(old.gameObject);
         }
