@@ -147,12 +147,16 @@ public class CommonMaterialPropertiesMap : ScriptableObject
         var typeMap = MaterialProperties.SceneTypeMaps[(int) eventType];
         int sceneModesCount = Enum.GetValues(typeof(SceneTypeMap.SceneMode)).Length;
 
-        // Unlike the top level, a short array here is replaced rather than copied, so existing
-        // scene-mode entries for that event are dropped; this runs even when createIfNotExist is
-        // false.
+        // As at the top level, a short array here is grown by copying, so existing scene-mode
+        // entries for that event keep their index; this runs even when createIfNotExist is false.
         if (typeMap.TargetTypeMaps == null || typeMap.TargetTypeMaps.Length < sceneModesCount)
         {
+            var oldTargetArray = typeMap.TargetTypeMaps;
             typeMap.TargetTypeMaps = new TargetTypeMap[sceneModesCount];
+            if (oldTargetArray != null)
+            {
+                Array.Copy(oldTargetArray, typeMap.TargetTypeMaps, oldTargetArray.Length);
+            }
         }
 
         if (typeMap.TargetTypeMaps[(int)sceneMode] == null)
