@@ -50,7 +50,7 @@ public class DestructibleObject : DestructibleObjectBase
 
         if (SnowTexture != null && Global.Instance.CurrentLevel.Layer.DefaultBackType == CommonMaterialPropertiesMap.EventTypeMap.EventType.MountainDefault)
         {
-            GetComponentInChildren<Renderer>().sharedMaterial.mainTexture = SnowTexture;
+            GetComponentInChildren<Renderer>().material.mainTexture = SnowTexture;
         }
     }
 
