@@ -59,8 +59,8 @@ class EffectUVAnimator : MonoBehaviour
 		if(Global.Instance==null || Global.Instance.GamePause)
 		return;
 		
-		// Index 5 with 4 columns gives x 1.25 - 1 = 0.25 and y -0.25.
-		Vector2 offset = new Vector2 (((float) index)/columns-index/columns, -(index/columns)/(float) rows);
+		// Index 5 with 4 columns and 4 rows gives x 1.25 - 1 = 0.25 and y 0.75 - 0.25 = 0.5.
+		Vector2 offset = new Vector2 (((float) index)/columns-index/columns, 1f - (1f / rows) - (index/columns)/(float) rows);
 			
 		index++;
 		if (index >= count) {
