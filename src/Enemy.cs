@@ -720,8 +720,8 @@ public class Enemy : Unit, IInteractiveObject
 		select x))
 		{
 			float throwerHitTime = (!thrower._awaitHurtIteration) ? thrower.EventTimer.AnimationMap[thrower.CurrentWeapon.Profile.Projectile.ThrowEvent].HitTime : thrower.EventTimer.TimeToHit;
-			direction *= thrower.CurrentWeapon.Profile.Projectile.EnemyFlightVelocity * TimeWarpContoller.Instance.EnemySpeedFactor;
-			float throwerProjectilePos = thrower.Pos.x - throwerHitTime * direction;
+			float throwerVelocity = direction * thrower.CurrentWeapon.Profile.Projectile.EnemyFlightVelocity * TimeWarpContoller.Instance.EnemySpeedFactor;
+			float throwerProjectilePos = thrower.Pos.x - throwerHitTime * throwerVelocity;
 			if (Mathf.Abs(imaginaryProjectilePos - throwerProjectilePos) - projectileColliderRadius - thrower.CurrentWeapon.Profile.Projectile.ColliderRadius - this.Profile.CommonProfile.OldShooterDistanceBetweenProjectiles <= 0f)
 			{
 				this._awaitingForThrowProjectile = true;
