@@ -58,7 +58,10 @@ public class EnemyProfile : ScriptableObject, IObjectProfile {
 
 
         // Reuses an Enemy already on the prefab, or adds one, so the profile is always applied.
-        Enemy newEnemy = go.GetComponent<Enemy>() ?? go.AddComponent<Enemy>();
+        Enemy newEnemy = go.GetComponent<Enemy>();
+        if (newEnemy == null) {
+            newEnemy = go.AddComponent<Enemy>();
+        }
         newEnemy.InitProfile(this);
         return go;
     }
