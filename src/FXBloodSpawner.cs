@@ -45,6 +45,7 @@ public class FXBloodSpawner : MonoBehaviour {
         // When this spawner is rolled out, or a CriticalDeathBuff is active, it never emits.
         if (SpawnProbability < UnityEngine.Random.value || AbstractBuff.AllBuffs.Any(b => b is CriticalDeathBuff)) {
             _stop = true;
+            _isAwaitingReset = false;
         } else {
             _isAwaitingReset = true;
         }
@@ -161,7 +162,7 @@ public class FXBloodSpawner : MonoBehaviour {
             if (!particle.Particle.activeSelf) {
                 break;
             }
-            if (particle.StartLifetime < TimeWarpContoller.Instance.ParticleEffectTime) {
+            if (particle.Timer < TimeWarpContoller.Instance.ParticleEffectTime) {
                 particle.Particle.SetActive(false);
             }
         }
@@ -173,6 +174,7 @@ public class FXBloodSpawner : MonoBehaviour {
     /// </summary>
     private static ParticleContainer GetParticle(Vector3 position, Quaternion rotation) {
         var part = _particles.Dequeue();
+        part.Timer = part.StartLifetime + TimeWarpContoller.Instance.ParticleEffectTime;
         _particles.Enqueue(part);
 
 
