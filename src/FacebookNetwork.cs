@@ -20,6 +20,7 @@ public class FacebookNetwork : ISocialNetwork
 	/// are being filled after login.
 	/// </summary>
 	private readonly LinkedList<PostLoginActionInfo> _postLoginActions = new LinkedList<PostLoginActionInfo>();
+	private bool _isPostLoginActionRunning;
 
 	#region Callbacks
 	private Action<SocilaNetworkCallbackParams> _loginCallbackWhileInit;
@@ -213,7 +214,7 @@ public class FacebookNetwork : ISocialNetwork
 				   foreach (var dataDict in data)
 				   {
 					   var friendData = dataDict as IDictionary;
-					   if (friendData == null || (bool)friendData["installed"] == false)
+					   if (friendData == null || !(friendData["installed"] is bool) || (bool)friendData["installed"] == false)
 					   {
 						   continue;
 					   }
@@ -253,7 +254,7 @@ public class FacebookNetwork : ISocialNetwork
 	/// </summary>
 	private void IteratePostLoginAction()
 	{
-		if (!_postLoginActions.Any())
+		if (_isPostLoginActionRunning || !_postLoginActions.Any())
 		{
 			return;
 		}
@@ -269,8 +270,10 @@ public class FacebookNetwork : ISocialNetwork
 			return;
 		}
 
+		_isPostLoginActionRunning = true;
 		postloginAction(cbres =>
 		                {
+			                _isPostLoginActionRunning = false;
 			                // Read the callback before RemoveFirst, since the head entry is
 			                // removed after it.
 			                var callback = _postLoginActions.First.Value.Callback;
@@ -692,6 +695,7 @@ public class FacebookNetwork : ISocialNetwork
 		// active FB app users, that already invited
 		var installedFriends = _internalPlayer.Friends;
 		var playingFriends = new HashSet<string>(installedFriends.Select(x => x.SocialNetworkId));
+		playingFriends.UnionWith(invitedFriends);
 
 		// friends, that already send gift
 		if (exclude != null)
