@@ -222,7 +222,8 @@ public class FxController : MonoBehaviour
     public FxMap SetFxMap(GameObject go)
     {
         if (_profile == null || go == null) return null;
-        var fxMap = go.GetComponent<FxMap>() ?? go.AddComponent<FxMap>();
+        var fxMap = go.GetComponent<FxMap>();
+        if (fxMap == null) fxMap = go.AddComponent<FxMap>();
         fxMap.SetProfile(_profile);
         return fxMap;
     }
