@@ -87,8 +87,8 @@ public class FxMap : MonoBehaviour
             pointEffectList.Add(pointEffectTmp);
         }
 
-        // The effect choice, including random and escalation picks, is fixed here when the profile
-        // is set, not each time an event fires.
+        // The effect choice, including random picks, is fixed here when the profile is set;
+        // events with escalating links are rebuilt each time they fire.
         InitCache();
     }
 
@@ -176,7 +176,7 @@ public class FxMap : MonoBehaviour
             if (effects == null || !effects.Any())
                 continue;
             // The random pick is made once per link while the cache is built, and that transform
-            // and effect set is reused on every event.
+            // and effect set is reused until the cache entry is rebuilt.
             int effectIndex = UnityEngine.Random.Range(0, 1000) % effects.Count; //1000 for remove warning
 
             //Если эффект "эксалируемый" - заменяем индекс указывающий на " какой эффект взять"
@@ -229,12 +229,21 @@ public class FxMap : MonoBehaviour
         var result = new List<FxController.ParticleSystemContainer>(4);
         FxController fxController = FxController.Instance;
         if (fxController == null) return result;
+        if (HasExcalation(fxEvent))
+            _effectAndTransformInfoCache[fxEvent] = CollectAllEffectAndTransformPairs(fxEvent);
         var effectAndTransformInfosByEvent = GetAllEffectAndTransformPairs(fxEvent);
 
         // Entries can be null when the prefab is missing or the pool has no container.
         result.AddRange(effectAndTransformInfosByEvent.Select(effectAndTransformInfo => 
                 fxController.StartEffect(effectAndTransformInfo, _parent)));
         return result;
+    }
+
+    private bool HasExcalation(FxEventMapProfile.FxEvent fxEvent)
+    {
+        List<PointEffectLink> links;
+        return _eventFxMap.TryGetValue(fxEvent, out links) && links != null
+            && links.Any(l => l.ExcalationType != FxExcalateComponent.ExcalationType.None);
     }
 
     /// <summary>
