@@ -362,11 +362,11 @@ public class GooglePlayNetwork : ISocialNetwork
     }
     else
     {
-      // Login already calls FillPlayerData, which calls FillFriends, so on success these chained
-      // steps run a second time and rebuild the profile.
+      // Login already calls FillPlayerData, which calls FillFriends, so the chained steps below
+      // run only when Login reported success without a profile.
       Login(cb1 =>
       {
-        if (cb1 != null)
+        if (cb1 != null || _googlePlayerProfile != null)
         {
           InvokeCallback(callback, cb1);
         }
