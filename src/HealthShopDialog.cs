@@ -316,6 +316,7 @@ public class HealthShopDialog : MonoBehaviour
                 playerProgress.InvitedFacebookFriendsIds = resultList.ToList();
 
                 playerProgress.LastFacebookInviteTime = UnbiasedTime.UtcNow;
+                _lastFacebookInviteTime = playerProgress.LastFacebookInviteTime;
                 AddExtraAmulets(1, false, Pack1.ImageSprite.spriteName);
                 // Saved after both the timestamp and the extra life have been changed, so they
                 // persist together.
