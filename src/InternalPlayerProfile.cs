@@ -269,7 +269,7 @@ public class InternalPlayerProfile : IPlayerProfile
   {
     // The count is raised in memory before the progress check, so it stays raised even when
     // result(false) is reported.
-    ExternalSkillSlots = Mathf.Min(ExternalSkillSlots + 1, MaxSkills);
+    ExternalSkillSlots = Mathf.Min(ExternalSkillSlots + 1, MaxSkills - MinSkillsCount);
 
     if (InGameData.Instance == null || InGameData.Instance.Progress == null)
     {
