@@ -269,17 +269,18 @@ public class LevelInfoController : MonoBehaviour
 
             // Grid children from index (SkillSlots - selected icons) onward are destroyed, so only
             // that many empty slots stay. With 4 slots and 1 icon, children 3 and up go; if there
-            // are more icons than slots, the start index is negative.
-            for (int i = player.SkillSlots - selectedSkillsSprites.Count; i < emptySlots.Count; i++) 
+            // are more icons than slots, the start index is held at zero. Without a player none go.
+            var firstRemovedSlot = player != null ? Math.Max(0, player.SkillSlots - selectedSkillsSprites.Count) : emptySlots.Count;
+            for (int i = firstRemovedSlot; i < emptySlots.Count; i++) 
             {
                 NGUITools.Destroy(emptySlots[i].gameObject);
             }
 
             // Counts filled entries only; empty names in SelectedSkills are skipped.
-            var playerSkillsCount = player.SelectedSkills.Count(x => !string.IsNullOrEmpty(x));
+            var playerSkillsCount = player != null ? player.SelectedSkills.Count(x => !string.IsNullOrEmpty(x)) : 0;
             // True when at least one opened skill is not selected, so a free slot could still be
             // filled; only then are the empty slots highlighted.
-            var isAllOpenedSkillsUsed = InGameData.Instance.GetOpenedSkills().Any(x => !player.SelectedSkills.Contains(x));
+            var isAllOpenedSkillsUsed = player != null && InGameData.Instance.GetOpenedSkills().Any(x => !player.SelectedSkills.Contains(x));
             
             if (isSkillsAllowed && isAllOpenedSkillsUsed)
             {
