@@ -203,7 +203,7 @@ public class LevelSelector : MonoBehaviour
 		// A level opens when it is the first one or when the previous level has recorded progress.
 		// The score and stars written by this second call are thrown away.
 		IsAvaliable = PrevSelector == null
-				|| InGameData.Instance.GetCurrentPlayerProgress(PrevSelector.LevelInfo.name, out score, out stars);
+				|| InGameData.Instance.GetCurrentPlayerProgress(PrevSelector.LevelName, out score, out stars);
 
 		if (!_isDotsChangedSequentally)
 		{
