@@ -295,6 +295,9 @@ public class LiveController : MonoBehaviour
             return;
 
         OnCombatEnded();
+
+        if (Lives >= MaxLivesCount)
+            LastLiveUpdateTime = UnbiasedTime.UtcNow;
         
         DecreaseLive();
         

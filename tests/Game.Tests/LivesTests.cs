@@ -4,18 +4,21 @@ using Xunit;
 public class LivesTests
 {
   [Fact]
-  public void ALostLifeComesBackAfterTenMinutesOfGameTime()
+  public void ALostLifeComesBackAfterTenMinutesOfGameTimeAndAFightLeftOpenAtAFullStockCostsOneThatDoesNotComeBackAtOnce()
   {
     using (var start = new StartRunner())
     {
       start.SaveAfterTutorial();
       // The hero dies in level 1 (one life), and the fight left open at the quit costs one more at the next start.
       start.Run("frames 12", "click Level1", "click Play", "wait 3", "tap left", "wait 60");
-      var output = start.Run("frames 12", "click Play", "frames 2", "screen", "wait 600", "screen");
+      // Full again ten minutes later, the stock stays full for more than ten minutes before level 1's fight is left open.
+      var output = start.Run("frames 12", "click Play", "frames 2", "screen", "wait 600", "screen",
+        "wait 1300", "click Level1", "click Play", "wait 3", "tap left", "wait 3");
 
       var lost = output.IndexOf("Medal/Lives: 3/5", StringComparison.Ordinal);
       Assert.True(lost >= 0, output);
       Assert.True(output.IndexOf("Medal/Lives: 4/5", lost, StringComparison.Ordinal) > lost, output);
+      Assert.Contains("Medal/Lives: 4/5", start.Run("frames 12", "click Play", "frames 2", "screen"));
     }
   }
 
