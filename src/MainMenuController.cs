@@ -669,7 +669,7 @@ public class MainMenuController : MonoBehaviour
         if (dialog != null && !dialog.BackToClose && backButtonUsed)    return;
 
         if (dialog != null)
-            Dialogs = new Stack<DialogData>(Dialogs.Where(d => d != dialog));
+            Dialogs = new Stack<DialogData>(Dialogs.Where(d => d != dialog).Reverse());
 
         // With no prefab, or one that is not open, the top dialog is popped. When the back key is
         // used and the top dialog has BackToClose false, nothing is closed. An empty stack also
