@@ -66,10 +66,12 @@ public class MaterialEventNode2
 		_parent._children.Remove(this);
 		if (_children.Any())
 		{
-			// Iterates a copy because each re-attach calls back into this node's child list.
+			// Iterates a copy because each re-attach removes the child from this node's child list.
 			List<MaterialEventNode2> list = new List<MaterialEventNode2>(_children);
 			foreach (MaterialEventNode2 item in list)
 			{
+				_children.Remove(item);
+				item._parent = null;
 				item.AttachTo(_parent);
 			}
 		}
