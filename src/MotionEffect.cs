@@ -279,7 +279,7 @@ public class MotionEffect : MonoBehaviour
 		}
 	}
 
-	private void OnDestory()
+	private void OnDestroy()
 	{
 		StopEffect();
 		
