@@ -25,9 +25,9 @@ public class RelentlessAchievementHandler : AchievementHandlerBase<RelentlessAch
         // kept.
         _isLastGameHasBeenLosed = parsedValues[1] != 0;
 
-        // Unlike the counters elsewhere, this keeps the smaller value. For example, local 5 and
-        // server 3 gives 3.
-        if (_restartedCount <= parsedValues[0])
+        // Like the counters elsewhere, this keeps the larger value. For example, local 5 and
+        // server 3 gives 5.
+        if (_restartedCount >= parsedValues[0])
             return;
 
         _restartedCount = parsedValues[0];
