@@ -72,6 +72,7 @@ public class Scoring : MonoBehaviour
     public void Reset()
     {
         _character = Global.Instance.Character;
+        LockState = false;
         ScoreMultiplier = 1;
         _subBossFlawless = false;
         _useFlawlessHit = false;
