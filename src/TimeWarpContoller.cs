@@ -117,6 +117,7 @@ public class TimeWarpContoller : MonoBehaviour
             CharacterTimeWarpFactor = 1f;
             EnemyTimeWarpFactor = 1f;
             ParticleSystemTimeWarpFactor = 1f;
+            LockInput = false;
 
             CharacterTime  += CharacterDeltaTime;
             EnemyTime      += EnemyDeltaTime;
