@@ -35,6 +35,7 @@ public class UIMedal : MonoBehaviour
 
     private Animator _animator;
     private bool _allowDisableAnimator = true;
+    private Coroutine _disableAnimatorRoutine;
     private int _currentLivesCount;
     /// <summary>
     /// Static, so it is shared by every medal; Init clears it after the first full initialisation,
@@ -273,8 +274,9 @@ public class UIMedal : MonoBehaviour
 
         if (TweenLastPart)
         {
-            StopCoroutine("DisableAnimator");
-            StartCoroutine(DisableAnimator(count, false));
+            if (_disableAnimatorRoutine != null)
+                StopCoroutine(_disableAnimatorRoutine);
+            _disableAnimatorRoutine = StartCoroutine(DisableAnimator(count, false));
         }
         
         _animator.enabled = true;
