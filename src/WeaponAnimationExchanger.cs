@@ -95,6 +95,10 @@ public class WeaponAnimationExchanger
     public bool GetAnimationExchange(ref int mainState, ref int subState)
     {
         ExchangeData exchangeData = null;
+        if (_profile == null)
+        {
+            return false;
+        }
         switch (mainState)
         {
             case (int)Unit.MotionState.Idle:
