@@ -266,6 +266,17 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
             currentGameMode.IsMaterialChangeEnabled = true;
         }
         Global.Instance.RemoveInputListener((IInputListener)this);
+        if (this.IsExecuted && !this._isStarted)
+        {
+            foreach (FxController.ParticleSystemContainer container in this._characterFlame)
+            {
+                FxController.Instance.RemoveFx(container, true);
+            }
+            if (this._activationSound != null)
+            {
+                this._activationSound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+            }
+        }
     }
 
     private void StartFx()
