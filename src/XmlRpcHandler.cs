@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using UnityEngine;
@@ -247,7 +248,7 @@ public static class XmlRpcHandler
 	}
 
 	/// <summary>
-	/// Null doubles as "failed to parse", so a value of an unhandled type such as double makes the
+	/// Null doubles as "failed to parse", so a value of an unhandled type makes the
 	/// whole enclosing response null.
 	/// </summary>
 	public static object ParseValueNode(XmlNode xmlNode)
@@ -267,7 +268,7 @@ public static class XmlRpcHandler
 			case "int":
 				return ParseInt(typeNode.InnerText);
 			case "double":
-				break;
+				return ParseFloat(typeNode.InnerText);
 			case "string":
 				return typeNode.InnerText;
 			case "boolean":
@@ -299,7 +300,7 @@ public static class XmlRpcHandler
 	public static object ParseFloat(string value)
 	{
 		float res;
-		if (!float.TryParse(value, out res))
+		if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out res))
 		{
 			return null;
 		}
@@ -315,9 +316,14 @@ public static class XmlRpcHandler
 
 	public static object ParseDateTime(string value)
 	{
-		// Throws FormatException on text it cannot parse instead of returning null like the other
-		// parsers.
-		return DateTime.Parse(value);
+		// Returns null on text it cannot parse, like the other parsers.
+		DateTime res;
+		if (DateTime.TryParseExact(value, "yyyyMMddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out res)
+		    || DateTime.TryParse(value, out res))
+		{
+			return res;
+		}
+		return null;
 	}
 
 	/// <summary>
@@ -428,8 +434,8 @@ public static class XmlRpcHandler
 	}
 
 	/// <summary>
-	/// Uses the current culture for ToString, so a float may come out as "1,5" where the decimal
-	/// separator is a comma.
+	/// Floating-point values are written with the invariant culture, so the decimal separator is
+	/// always a dot.
 	/// </summary>
 	public static string GetXmlRpcValue(object o)
 	{
@@ -440,9 +446,10 @@ public static class XmlRpcHandler
 		
 		switch (o.GetType().FullName)
 		{
-			case "System.Int32":
 			case "System.Single":
 			case "System.Double":
+				return ((IFormattable) o).ToString(null, CultureInfo.InvariantCulture);
+			case "System.Int32":
 			case "System.String":
 				return o.ToString();
 			case "System.Boolean":
