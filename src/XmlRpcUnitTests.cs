@@ -106,8 +106,9 @@ public class XmlRpcUnitTests : MonoBehaviour
 			yield return new WaitForSeconds(0.5f);
 		}
 		
-		// The flag is not reset before each later step, so once set it stays true and subsequent
-		// waits return at once; those requests then run concurrently.
+		// The flag is reset before each later step, so each wait holds until that step's request
+		// completes; the requests run one after another.
+		_allowToRunNextTest = false;
 		SetUserIdIGTest();
 		while(!_allowToRunNextTest)
 		{
@@ -116,60 +117,70 @@ public class XmlRpcUnitTests : MonoBehaviour
 
 		// The FB, GP and GC pairs use the same test ids in Set then Get, so each Get looks up the
 		// id its Set just registered.
+		_allowToRunNextTest = false;
 		SetUserIdFBTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 
+		_allowToRunNextTest = false;
 		GetUserIdFBTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 
+		_allowToRunNextTest = false;
 		SetUserIdGPTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 
+		_allowToRunNextTest = false;
 		GetUserIdGPTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 
+		_allowToRunNextTest = false;
 		SetUserIdGCTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 
+		_allowToRunNextTest = false;
 		GetUserIdGCTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 		
+		_allowToRunNextTest = false;
 		SetProgressTest();
 		while (!_allowToRunNextTest) 
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 		
+		_allowToRunNextTest = false;
 		GetProgressTest();
 		while (!_allowToRunNextTest) 
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 		
+		_allowToRunNextTest = false;
 		SetLevelProgressTest();
 		while(!_allowToRunNextTest)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
 		
+		_allowToRunNextTest = false;
 		GetLevelProgressTest();
 		while(!_allowToRunNextTest)
 		{
