@@ -158,7 +158,7 @@ public class CombatSceneGuiMap : MonoBehaviour
         Instance = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         if (Instance == this)
         {
