@@ -265,7 +265,8 @@ public class CombatCamera : MonoBehaviour {
             transform.parent = RootCameraObject.transform;
         }
 
-        LevelBackground = GetComponent<LevelBackground>() ?? gameObject.AddComponent<LevelBackground>();
+        LevelBackground = GetComponent<LevelBackground>();
+        if (LevelBackground == null) LevelBackground = gameObject.AddComponent<LevelBackground>();
         LevelBackground.CreateLayers(levelScenario.Layer.Layers, RootCameraObject);
         LevelBackground.CreateCustomBacgrounds(levelScenario.Layer.CustomBackgrounds, RootCameraObject);
 

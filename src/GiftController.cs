@@ -108,7 +108,8 @@ public class GiftController : MonoBehaviour
         if (Instance == null)
         {
             // Reuses a controller already on the object before adding a new one.
-            Instance = parent.GetComponent<GiftController>() ?? parent.AddComponent<GiftController>();
+            Instance = parent.GetComponent<GiftController>();
+            if (Instance == null) Instance = parent.AddComponent<GiftController>();
         }
     }
 

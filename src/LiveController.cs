@@ -40,7 +40,8 @@ public class LiveController : MonoBehaviour
     {
         if (!Instance)
         {
-            Instance = parent.GetComponent<LiveController>() ?? parent.AddComponent<LiveController>();
+            Instance = parent.GetComponent<LiveController>();
+            if (Instance == null) Instance = parent.AddComponent<LiveController>();
         }
     }
 
