@@ -438,7 +438,8 @@ public class FacebookNetwork : ISocialNetwork
 
 	private void OnSequenceLoggedIn(SocilaNetworkCallbackParams callback)
 	{
-		if (callback != null && callback.Error != null)
+		// Login already loads the player data and friends, so on success they are not loaded again.
+		if ((callback != null && callback.Error != null) || _internalPlayer != null)
 		{
 			OnSequenceLoginCallback(callback);
 		}
