@@ -128,9 +128,9 @@ public class TimedMode : GameModeBase<TimedModeProfile>
 	{
 		base.OnGameGui();
 		// Truncates toward zero: 4.9 seconds shows as 4.
-		int num = (int)this._timer;
+		int seconds = (int)this._timer;
 		UnityEngine.Rect rect = new UnityEngine.Rect(20f, 20f, 100f, 30f);
-		UnityEngine.GUI.Label(rect, num.ToString(), this._timeLabelStyle);
+		UnityEngine.GUI.Label(rect, seconds.ToString(), this._timeLabelStyle);
 	}
 
 	/// <summary>

@@ -72,7 +72,7 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
         {
       this.Character.GetComponent<MaterialHandler2>()
         });
-        Global.Instance.AddInputListener((IInputListener)this);
+        Global.Instance.AddInputListener(this);
         // Kept so StartSkill can fade this loop out once the skill actually fires.
         this._activationSound = SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 26);
         this._characterFlame = this.Character.OnFxEvent(FxEventMapProfile.FxEvent.WingsOfThePhoenixCharacterFlame, true);
@@ -130,12 +130,12 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
     {
         // A delay of zero or less means the FX already started; StartFx runs once, on the frame
         // the delay crosses zero.
-        if ((double)this._delay <= 0.0)
+        if (this._delay <= 0f)
         {
             return;
         }
         this._delay -= this.Character.DeltaTime;
-        if ((double)this._delay > 0.0)
+        if (this._delay > 0f)
         {
             return;
         }
@@ -148,26 +148,26 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
         // Only units and projectiles other than the character count, and dead or destroyed ones
         // are skipped. An object is in range when its nearest edge is closer than half the screen:
         // with ScreenHalfDistance 10, a radius-1 unit 10.5 away on x is included (9.5 < 10).
-        this._targets = Global.Instance.AllInteractiveObjects.Where<IInteractiveObject>((Func<IInteractiveObject, bool>)(x =>
+        this._targets = Global.Instance.AllInteractiveObjects.Where<IInteractiveObject>(x =>
         {
             if ((x as Unit) == null && (x as Projectile) == null || x == this.Character || (x.IsDead || x.IsDestroyed))
             {
                 return false;
             }
             return (double)Mathf.Abs(x.Pos.x - this.Character.Pos.x) - (double)x.ColliderRadius < (double)instance.ScreenHalfDistance;
-        })).ToList<IInteractiveObject>();
+        }).ToList<IInteractiveObject>();
     }
 
     private void UpdateSmokeTimer()
     {
         // Smoke counts down only after the burn timer has gone negative, so kills always follow
         // burning; once it too is negative this never runs again.
-        if ((double)this._enemyBurnDelayTimer >= 0.0 || (double)this._enemySmokeDelayTimer < 0.0)
+        if (this._enemyBurnDelayTimer >= 0f || this._enemySmokeDelayTimer < 0f)
         {
             return;
         }
         this._enemySmokeDelayTimer -= this.Character.DeltaTime;
-        if ((double)this._enemySmokeDelayTimer >= 0.0)
+        if (this._enemySmokeDelayTimer >= 0f)
         {
             return;
         }
@@ -177,12 +177,12 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
     private void UpdateEnemyBurnTimer()
     {
         // A negative burn timer marks burning as done, so BurnTargets fires once.
-        if ((double)this._enemyBurnDelayTimer < 0.0)
+        if (this._enemyBurnDelayTimer < 0f)
         {
             return;
         }
         this._enemyBurnDelayTimer -= this.Character.DeltaTime;
-        if ((double)this._enemyBurnDelayTimer >= 0.0)
+        if (this._enemyBurnDelayTimer >= 0f)
         {
             return;
         }
@@ -221,7 +221,7 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
                 {
                     // The game object is destroyed right after the kill, whether the object is an
                     // enemy or a projectile.
-                    UnityEngine.Object.Destroy((UnityEngine.Object)((Component)monoBehaviour).gameObject);
+                    UnityEngine.Object.Destroy(monoBehaviour.gameObject);
                 }
             }
         }
@@ -229,12 +229,12 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
 
     private void BurnTargets()
     {
-        foreach (IInteractiveObject interactiveObject in this._targets.Where<IInteractiveObject>((Func<IInteractiveObject, bool>)(x =>
+        foreach (IInteractiveObject interactiveObject in this._targets.Where<IInteractiveObject>(x =>
       {
             if (x != null)
-                return x.FxEventMap != (UnityEngine.Object)null;
+                return x.FxEventMap != null;
             return false;
-        })))
+        }))
         {
             interactiveObject.FxEventMap.OnEvent(FxEventMapProfile.FxEvent.FlamingPhoenix);
             Unit unit = interactiveObject as Unit;
@@ -265,7 +265,7 @@ public class WingsOfThePhoenixBuff : BuffBase<WingsOfThePhoenixProfile>, IInputL
         {
             currentGameMode.IsMaterialChangeEnabled = true;
         }
-        Global.Instance.RemoveInputListener((IInputListener)this);
+        Global.Instance.RemoveInputListener(this);
         if (this.IsExecuted && !this._isStarted)
         {
             foreach (FxController.ParticleSystemContainer container in this._characterFlame)

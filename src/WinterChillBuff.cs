@@ -43,7 +43,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
         get
         {
             // Refused while the character carries a CriticalDeathBuff component.
-            return (Object)((Component)this.Character).GetComponent<CriticalDeathBuff>() == (Object)null;
+            return this.Character.GetComponent<CriticalDeathBuff>() == null;
         }
     }
 
@@ -59,7 +59,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
         this.Character.CurrentState = Unit.UnitState.Buff;
         this.Character.SetAnimation(Unit.MainAnimationState.Buff, 2, true);
         this.Character.LockAnimationChange = true;
-        InteractiveObjectListener.AddInteractiveObjectListener((IInteractiveObjectListener)this);
+        InteractiveObjectListener.AddInteractiveObjectListener(this);
         TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOn, false, false, null);
         SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Buffs, 16);
     }
@@ -71,7 +71,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
             return;
         }
         this._animationDelay -= this.Character.DeltaTime;
-        if ((double)this._animationDelay > 0.0)
+        if (this._animationDelay > 0f)
         {
             return;
         }
@@ -100,7 +100,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
             return;
         }
         this._stanceTimer -= this.Character.DeltaTime;
-        if ((double)this._stanceTimer >= 0.0)
+        if (this._stanceTimer >= 0f)
         {
             return;
         }
@@ -137,7 +137,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
     public override void Stop()
     {
         base.Stop();
-        InteractiveObjectListener.RemoveInteractiveObjectListener((IInteractiveObjectListener)this);
+        InteractiveObjectListener.RemoveInteractiveObjectListener(this);
         this.UnfreezeEnemies();
         this.StopFx();
         TweenerStateManager.Instance.StartTweeners(TweenerStateManager.TweenGroup.WinterChillOff, false, false, null);
@@ -179,7 +179,7 @@ public class WinterChillBuff : BuffBase<WinterChillBuffProfile>, IInteractiveObj
     public void OnInteractiveObjectStarted(IInteractiveObject interactiveObject)
     {
         // Units spawned while time remains are slowed like the ones already present.
-        if ((double)this.Timer <= 0.0)
+        if (this.Timer <= 0f)
         {
             return;
         }
