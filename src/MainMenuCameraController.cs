@@ -99,14 +99,14 @@ public class MainMenuCameraController : MonoBehaviour
 		RaycastHit hit;
 		// The plane is enlarged for a moment so that rays just outside the viewport hit it, which
 		// measures the visible plane. Layer 14 is assumed to be the map plane.
-		Physics.Raycast(camera.ViewportPointToRay(new Vector3(0.5f, 1.1f)), out hit, 100000, 1 << 14);
+		Physics.Raycast(camera.ViewportPointToRay(new Vector3(0.5f, 1.1f)), out hit, 100000, Map.PlaneLayerMask);
 		var up = hit.point;
-		Physics.Raycast(camera.ViewportPointToRay(new Vector3(0.5f, -0.1f)), out hit, 100000, 1 << 14);
+		Physics.Raycast(camera.ViewportPointToRay(new Vector3(0.5f, -0.1f)), out hit, 100000, Map.PlaneLayerMask);
 		var down = hit.point;
 
-		Physics.Raycast(camera.ViewportPointToRay(new Vector3(-0.1f, 1.1f)), out hit, 100000, 1 << 14);
+		Physics.Raycast(camera.ViewportPointToRay(new Vector3(-0.1f, 1.1f)), out hit, 100000, Map.PlaneLayerMask);
 		var left = hit.point;
-		Physics.Raycast(camera.ViewportPointToRay(new Vector3(1.1f, 1.1f)), out hit, 100000, 1 << 14);
+		Physics.Raycast(camera.ViewportPointToRay(new Vector3(1.1f, 1.1f)), out hit, 100000, Map.PlaneLayerMask);
 		var right = hit.point;
 
 		// restore state
@@ -213,7 +213,7 @@ public class MainMenuCameraController : MonoBehaviour
 		transform.position = MathUtil.WithY(transform.position, _posY);
 
 		RaycastHit hit;
-		var raycastHit = Physics.Raycast(camera.ViewportPointToRay(new Vector3(0.5f, 0.5f)), out hit, 1000, 1 << 14);
+		var raycastHit = Physics.Raycast(camera.ViewportPointToRay(new Vector3(0.5f, 0.5f)), out hit, 1000, Map.PlaneLayerMask);
 		var camPos = transform.position;
 		camPos.y = _posY;
 
@@ -327,8 +327,8 @@ public class MainMenuCameraController : MonoBehaviour
 	private float GetScreenWidth()
 	{
 		RaycastHit leftHit, rightHit;
-		var leftResult = Physics.Raycast(camera.ViewportPointToRay(new Vector3(0, 0.5f)), out leftHit, 10000, 1 << 14);
-		var rightResult = Physics.Raycast(camera.ViewportPointToRay(new Vector3(1, 0.5f)), out rightHit, 10000, 1 << 14);
+		var leftResult = Physics.Raycast(camera.ViewportPointToRay(new Vector3(0, 0.5f)), out leftHit, 10000, Map.PlaneLayerMask);
+		var rightResult = Physics.Raycast(camera.ViewportPointToRay(new Vector3(1, 0.5f)), out rightHit, 10000, Map.PlaneLayerMask);
 		// When neither edge ray hits, 50 is the fallback width. When only one hits, the other
 		// point is zero.
 		if (!leftResult && !rightResult) return 50;
