@@ -110,7 +110,6 @@ public class FXBloodSpawner : MonoBehaviour {
         // How many particles to place follows the distance travelled since the last spawn point:
         // 0.4 m at 5 per metre gives 2.
         var distance = (_lastSpawnPos - myPos).magnitude;
-        float temp = distance;
 
         _randomRecomputionTimer -= TimeWarpContoller.Instance.ParticleEffectDeltaTime;
         // Interval or count set to 0 turns off that recompute trigger.
@@ -123,7 +122,7 @@ public class FXBloodSpawner : MonoBehaviour {
             _currentEmittedParticles -= EmittedParticlesToRecomputeRandom;
         }
 
-        var toSpawn = Mathf.Min(EmitMax, Mathf.RoundToInt(temp * _emittersPerUnitTraveled));
+        var toSpawn = Mathf.Min(EmitMax, Mathf.RoundToInt(distance * _emittersPerUnitTraveled));
 
         _currentEmittedParticles += toSpawn;
 
