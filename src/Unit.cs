@@ -306,11 +306,11 @@ public abstract class Unit : UnitBase, ISceneObject
 			{
 				this.HideTrail();
 			}
-			bool flag = this._currentWeapon != value;
+			bool weaponChanged = this._currentWeapon != value;
 			this._currentWeapon = value;
 			// Replays the current animation so the new weapon's animation exchange takes effect,
 			// except mid-hit, where a restart would cut the attack.
-			if (flag && this.CurAnimationState != Unit.MainAnimationState.Hit)
+			if (weaponChanged && this.CurAnimationState != Unit.MainAnimationState.Hit)
 			{
 				this.SetAnimation(this.CurAnimationState, this.CurStateType, true);
 			}
@@ -757,19 +757,18 @@ public abstract class Unit : UnitBase, ISceneObject
 
     public static Unit.HitType GetAnyHitType(bool upperHit, bool anyHit, int prevHitType)
 	{
-		int num = prevHitType;
-		int num2 = 0;
+		int hitType = prevHitType;
+		int attempts = 0;
 		do
 		{
             // Range(0, 100*count) % count still gives 0..count-1; for 11 types that is Range(0,
             // 1100) % 11. The loop gives up after 1000 tries and then returns the last pick, which
             // may equal prevHitType or fail the upper/lower filter.
-            num = UnityEngine.Random.Range(0, 100 * Unit.HitTypeCount) % Unit.HitTypeCount;
-			num2++;
+            hitType = UnityEngine.Random.Range(0, 100 * Unit.HitTypeCount) % Unit.HitTypeCount;
+			attempts++;
 		}
-        while (num2 < 1000 && (num == prevHitType || (!anyHit && Unit.IsUpperHit((Unit.HitType)num) != upperHit)));
-        Unit.HitType result = (Unit.HitType)num;
-		return result;
+        while (attempts < 1000 && (hitType == prevHitType || (!anyHit && Unit.IsUpperHit((Unit.HitType)hitType) != upperHit)));
+		return (Unit.HitType)hitType;
 	}
 
 	public bool IsOpponentFlipping
@@ -783,55 +782,55 @@ public abstract class Unit : UnitBase, ISceneObject
 
 	protected virtual void RandomHitAnimation()
 	{
-		int num = this.CurStateType;
-		bool flag = true;
+		int hitType = this.CurStateType;
+		bool useWeapon = true;
 		Unit unit = this.Opponent as Unit;
 		Projectile proj = this.Opponent as Projectile;
         Unit.MainAnimationState mainAnimationState = Unit.MainAnimationState.Hit;
-		bool flag2 = false;
+		bool opponentFlipping = false;
 		// Against a flipping opponent the hit type follows the flip height. The weapon is not
 		// used, no teleport happens, and no sound plays.
 		if (this.IsOpponentFlipping)
 		{
-			flag2 = true;
-			flag = false;
+			opponentFlipping = true;
+			useWeapon = false;
 			switch (unit.CurrentFlipState)
 			{
                 case Unit.FlipState.Bottom:
                 {
-                    num = (int)Unit.GetAnyHitType(true, false, num);
+                    hitType = (int)Unit.GetAnyHitType(true, false, hitType);
 						break;
 					}
                 case Unit.FlipState.Middle:
                 {
-                    num = (int)Unit.GetAnyHitType(true, true, num);
+                    hitType = (int)Unit.GetAnyHitType(true, true, hitType);
 						break;
 					}
                 case Unit.FlipState.Top:
                 {
-                    num = (int)Unit.GetAnyHitType(false, false, num);
+                    hitType = (int)Unit.GetAnyHitType(false, false, hitType);
 						break;
 					}
 			}
 		}
-		if (!flag2)
+		if (!opponentFlipping)
 		{
 			// Up to 15 tries to avoid repeating the last exchanged weapon animation, or, when
 			// unarmed, the previous hit type.
 			for (int i = 0; i < 15; i++)
 			{
-				num = UnityEngine.Random.Range(0, Unit.HitTypeCount);
+				hitType = UnityEngine.Random.Range(0, Unit.HitTypeCount);
 				if (this.CurrentWeapon != null)
 				{
-					int num2 = 1;
-					int num3 = num;
-					this.CurrentWeapon.GetAnimationExchange(ref num2, ref num3);
-					if (num2 != this._lastExchangedMainState || num3 != this._lastExchangedStateType)
+					int exchangedMainState = 1;
+					int exchangedStateType = hitType;
+					this.CurrentWeapon.GetAnimationExchange(ref exchangedMainState, ref exchangedStateType);
+					if (exchangedMainState != this._lastExchangedMainState || exchangedStateType != this._lastExchangedStateType)
 					{
 						break;
 					}
 				}
-				else if (num != this.CurStateType || num != (int)this.LastHitType)
+				else if (hitType != this.CurStateType || hitType != (int)this.LastHitType)
 				{
 					break;
 				}
@@ -841,10 +840,10 @@ public abstract class Unit : UnitBase, ISceneObject
 			// the opponent's facing.
 			this.TeleportToOpponent(unit, Global.Instance.Character.Profile.HitDistance);
 		}
-        this.LastHitType = (Unit.HitType)num;
-		this.SetAnimation(mainAnimationState, num, false);
-		this.StartHit(flag);
-		if (flag2)
+        this.LastHitType = (Unit.HitType)hitType;
+		this.SetAnimation(mainAnimationState, hitType, false);
+		this.StartHit(useWeapon);
+		if (opponentFlipping)
 		{
 			return;
 		}
@@ -858,44 +857,44 @@ public abstract class Unit : UnitBase, ISceneObject
 					unit = Global.Instance.Character;
 				}
 				Enemy enemy = unit as Enemy;
-				bool flag3 = false;
+				bool clashSoundPlayed = false;
 				// A weapon-clash sound plays only against a non-character unit that is alive (or a
 				// boss). For an Enemy, this must also not be on its last action.
 				if (unit != Global.Instance.Character && (!unit.IsDead || unit.IsBoss) && (enemy == null || enemy.Actions.Count != enemy.CurrentActionIdx + 1))
 				{
-					Weapon.WeaponType weaponType2 = (unit.CurrentWeapon == null) ? Weapon.WeaponType.Unarmed : unit.CurrentWeapon.CurrentType;
-					if ((weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.MeleePiercing) && (weaponType2 == Weapon.WeaponType.MeleeCutting || weaponType2 == Weapon.WeaponType.MeleePiercing))
+					Weapon.WeaponType opponentWeaponType = (unit.CurrentWeapon == null) ? Weapon.WeaponType.Unarmed : unit.CurrentWeapon.CurrentType;
+					if ((weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.MeleePiercing) && (opponentWeaponType == Weapon.WeaponType.MeleeCutting || opponentWeaponType == Weapon.WeaponType.MeleePiercing))
 					{
 						SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 0);
-						flag3 = true;
+						clashSoundPlayed = true;
 					}
-					else if ((weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.MeleePiercing) && weaponType2 == Weapon.WeaponType.MeleeBlunt || (weaponType2 == Weapon.WeaponType.MeleeCutting || weaponType2 == Weapon.WeaponType.MeleePiercing) && weaponType == Weapon.WeaponType.MeleeBlunt)
+					else if ((weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.MeleePiercing) && opponentWeaponType == Weapon.WeaponType.MeleeBlunt || (opponentWeaponType == Weapon.WeaponType.MeleeCutting || opponentWeaponType == Weapon.WeaponType.MeleePiercing) && weaponType == Weapon.WeaponType.MeleeBlunt)
 					{
 						SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 1);
-						flag3 = true;
+						clashSoundPlayed = true;
 					}
-					else if (weaponType == Weapon.WeaponType.Unarmed && weaponType2 == Weapon.WeaponType.Unarmed)
+					else if (weaponType == Weapon.WeaponType.Unarmed && opponentWeaponType == Weapon.WeaponType.Unarmed)
 					{
 						SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 2);
-						flag3 = true;
+						clashSoundPlayed = true;
 					}
-					else if (weaponType == Weapon.WeaponType.MeleeBlunt && weaponType2 == Weapon.WeaponType.MeleeBlunt)
+					else if (weaponType == Weapon.WeaponType.MeleeBlunt && opponentWeaponType == Weapon.WeaponType.MeleeBlunt)
 					{
 						SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 3);
-						flag3 = true;
+						clashSoundPlayed = true;
 					}
-					else if ((weaponType == Weapon.WeaponType.Unarmed && (weaponType2 == Weapon.WeaponType.MeleeCutting || weaponType2 == Weapon.WeaponType.MeleePiercing)) || (weaponType2 == Weapon.WeaponType.Unarmed && (weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.MeleePiercing)))
+					else if ((weaponType == Weapon.WeaponType.Unarmed && (opponentWeaponType == Weapon.WeaponType.MeleeCutting || opponentWeaponType == Weapon.WeaponType.MeleePiercing)) || (opponentWeaponType == Weapon.WeaponType.Unarmed && (weaponType == Weapon.WeaponType.MeleeCutting || weaponType == Weapon.WeaponType.MeleePiercing)))
 					{
 						SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 5);
-						flag3 = true;
+						clashSoundPlayed = true;
 					}
-					else if ((weaponType == Weapon.WeaponType.Unarmed && weaponType2 == Weapon.WeaponType.MeleeBlunt) || (weaponType2 == Weapon.WeaponType.Unarmed && weaponType == Weapon.WeaponType.MeleeBlunt))
+					else if ((weaponType == Weapon.WeaponType.Unarmed && opponentWeaponType == Weapon.WeaponType.MeleeBlunt) || (opponentWeaponType == Weapon.WeaponType.Unarmed && weaponType == Weapon.WeaponType.MeleeBlunt))
 					{
 						SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Block, 6);
-						flag3 = true;
+						clashSoundPlayed = true;
 					}
 				}
-				if (!flag3)
+				if (!clashSoundPlayed)
 				{
 					if (this.CurrentWeapon == null)
 					{
@@ -997,7 +996,7 @@ public abstract class Unit : UnitBase, ISceneObject
 			if (unit != null)
 			{
 				// Armed units other than the main character deal 2 damage; all others deal 1.
-				int damage = (!((object)this is MainCharacter) && !(this.CurrentWeapon == null)) ? 2 : 1;
+				int damage = (!(this is MainCharacter) && !(this.CurrentWeapon == null)) ? 2 : 1;
 				result = unit.Hurt(this, damage, null);
 			}
 			else if (projectile != null)
@@ -1057,12 +1056,11 @@ public abstract class Unit : UnitBase, ISceneObject
 	{
 		// delta is the distance ahead of this unit in its facing direction; only units from 0 up
 		// to HitRange ahead are returned, and this unit itself passes with delta 0.
-		IEnumerable<T> enumerable = 
+		return
 			from x in UnityEngine.Object.FindObjectsOfType<T>()
 			let delta = (this.transform.position.x - x.transform.position.x) * (float)((Orientation == Side.Right) ? -1 : 1)
 			where delta >= 0f && delta <= this.HitRange
 			select x;
-		return enumerable;
 	}
 
 	public virtual void Hit(ISceneObject opponent)
@@ -1257,19 +1255,19 @@ public abstract class Unit : UnitBase, ISceneObject
 			this.OnKilledFx();
 			return true;
 		}
-		bool flag = (this.CurrentState != Unit.UnitState.Block);
-		if (flag)
+		bool notBlocked = (this.CurrentState != Unit.UnitState.Block);
+		if (notBlocked)
 		{
-			int num = (int)((damageDealer != null) ? this.GetHurtType(damageDealer.LastHitType) : (Unit.HurtType)(UnityEngine.Random.Range(0, 1000) % Enum.GetValues(typeof(Unit.HurtType)).Length));
-			this.SetAnimation(Unit.MainAnimationState.Hurt, num, true);
-			this.OnHurtAnimtion((Unit.HurtType)num);
+			int hurtType = (int)((damageDealer != null) ? this.GetHurtType(damageDealer.LastHitType) : (Unit.HurtType)(UnityEngine.Random.Range(0, 1000) % Enum.GetValues(typeof(Unit.HurtType)).Length));
+			this.SetAnimation(Unit.MainAnimationState.Hurt, hurtType, true);
+			this.OnHurtAnimtion((Unit.HurtType)hurtType);
 		}
 		if (Global.Instance.Character == this)
 		{
 			SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Damage, 0);
 		}
 		// Returns true when the unit died or played a hurt animation, and false when it blocked.
-		return flag;
+		return notBlocked;
 	}
 
 	private void OnKilledFx()
@@ -1299,47 +1297,47 @@ public abstract class Unit : UnitBase, ISceneObject
 		}
 		this.CurAnimationState = mainState;
 		this.CurStateType = type;
-		int num = (int)mainState;
-		int num2 = num;
+		int animatorState = (int)mainState;
+		int requestedState = animatorState;
 		if (this.CurrentWeapon != null)
 		{
-			int num3 = num;
-			int num4 = type;
+			int exchangedMainState = animatorState;
+			int exchangedStateType = type;
 			// Up to 10 tries to get an exchanged state/type that differs from the last recorded
 			// one. If GetAnimationExchange keeps returning the same pair, the tenth result is used
 			// anyway.
 			for (int i = 0; i < 10; i++)
 			{
-				num3 = num;
-				num4 = type;
-				this.CurrentWeapon.GetAnimationExchange(ref num3, ref num4);
-				if (num3 != this._lastExchangedMainState || num4 != this._lastExchangedStateType)
+				exchangedMainState = animatorState;
+				exchangedStateType = type;
+				this.CurrentWeapon.GetAnimationExchange(ref exchangedMainState, ref exchangedStateType);
+				if (exchangedMainState != this._lastExchangedMainState || exchangedStateType != this._lastExchangedStateType)
 				{
 					break;
 				}
 			}
-			num = num3;
-			type = num4;
+			animatorState = exchangedMainState;
+			type = exchangedStateType;
 			// Idle is not recorded, so returning to idle does not block the next attack from
 			// reusing the last exchanged pair.
 			if (mainState != Unit.MainAnimationState.Idle)
 			{
-				this._lastExchangedMainState = num;
+				this._lastExchangedMainState = animatorState;
 				this._lastExchangedStateType = type;
 			}
 		}
-		// num2 holds the unexchanged main state, so the trail lookup uses the requested state, not
+		// requestedState holds the unexchanged main state, so the trail lookup uses the requested state, not
 		// the weapon's replacement.
-		GameObject hitTrailPrefab = this.GetHitTrailPrefab(num2, type);
+		GameObject hitTrailPrefab = this.GetHitTrailPrefab(requestedState, type);
 		this.ShowTrail(hitTrailPrefab);
 		// A hit with no trail, or whose trail is not tagged "CuttingTrail", counts as piercing;
 		// the sound choice in RandomHitAnimation reads this flag.
 		this._isLastHitPiercing = (hitTrailPrefab == null || hitTrailPrefab.tag != "CuttingTrail");
-		this.ExchangedAnimationState = num;
+		this.ExchangedAnimationState = animatorState;
 		// ExchangedAnimationType adds the weapon exchanger's offset, while the animator itself
 		// receives the unshifted type.
 		this.ExchangedAnimationType = type + ((this.CurrentWeapon == null) ? 0 : this.CurrentWeapon.Exchanger.AnimationTypeAdd);
-		this.UnitAnimator.SetInteger(this.MainAnimationStateNameHash, num);
+		this.UnitAnimator.SetInteger(this.MainAnimationStateNameHash, animatorState);
 		this.UnitAnimator.SetInteger(this.StateTypeNameHash, type);
 		this.UnitAnimator.SetTrigger(this.TriggerNameHash);
 		// Type 6 of Death is death_top_roll, which gets its own extra damage sound.
@@ -1396,8 +1394,7 @@ public abstract class Unit : UnitBase, ISceneObject
 		int count = trailInfo.Trails.Count;
 		// Picks a random trail prefab; the modulo keeps the index within 0..count-1.
 		int index = UnityEngine.Random.Range(0, 100 * count) % count;
-		GameObject gameObject = trailInfo.Trails[index];
-		return gameObject;
+		return trailInfo.Trails[index];
 	}
 
 	private TrailProfile.TrailInfo GetTrailInfo(int type)
@@ -1412,12 +1409,12 @@ public abstract class Unit : UnitBase, ISceneObject
 		TrailProfile.TrailInfo trailInfo = null;
 		foreach (TrailProfile.TrailInfo newTrail in trailMap.Trails)
 		{
-			// flag is true when the entry is for this exact weapon, or when both the unit is
+			// matchesWeapon is true when the entry is for this exact weapon, or when both the unit is
 			// unarmed and the entry lists no weapons.
-			bool flag = (weaponProfile == null && newTrail.WeaponTypes.Count == 0) || newTrail.WeaponTypes.Contains(weaponProfile);
+			bool matchesWeapon = (weaponProfile == null && newTrail.WeaponTypes.Count == 0) || newTrail.WeaponTypes.Contains(weaponProfile);
 			// Generic entries with no weapon list may still be taken while nothing buff-specific
 			// has been chosen yet.
-			if (flag || ((trailInfo == null || trailInfo.RequiredBuff == null) && newTrail.WeaponTypes.Count == 0))
+			if (matchesWeapon || ((trailInfo == null || trailInfo.RequiredBuff == null) && newTrail.WeaponTypes.Count == 0))
 			{
 				if (trailInfo == null || trailInfo.RequiredBuff == null || trailInfo.RequiredBuff == newTrail.RequiredBuff)
 				{
@@ -1430,7 +1427,7 @@ public abstract class Unit : UnitBase, ISceneObject
 							trailInfo = newTrail;
 							// A buff-specific entry for this exact weapon wins outright and ends
 							// the search; any other match may be replaced by a later entry.
-							if (newTrail.RequiredBuff != null && flag)
+							if (newTrail.RequiredBuff != null && matchesWeapon)
 							{
 								break;
 							}
@@ -1600,34 +1597,34 @@ public abstract class Unit : UnitBase, ISceneObject
 		this.CurrentState = Unit.UnitState.Atack;
 		// A timer of -1 means no slide at all.
 		this.AttackSlideTimer = (doSlide) ? this.AttackSlideDuration : -1f;
-		float num = ((opponent != null) ? this.AttackSlideDuration : this.MissSlideDuration);
+		float slideDuration = ((opponent != null) ? this.AttackSlideDuration : this.MissSlideDuration);
 		// Floor avoids dividing by zero when a slide duration is 0.
-		num = Mathf.Max(num, 1E-05f);
-		float num2 = 0f;
+		slideDuration = Mathf.Max(slideDuration, 1E-05f);
+		float slideDistance = 0f;
 		this.AttackSlideVelocity = default(Vector3);
 		if (opponent != null)
 		{
-			float num3 = Mathf.Abs(Pos.x - opponent.Pos.x);
+			float distanceToOpponent = Mathf.Abs(Pos.x - opponent.Pos.x);
 			Unit unit = opponent as Unit;
 			if (unit == null || unit.CurrentState != Unit.UnitState.Flip)
 			{
 				// The colliders' radii are subtracted, so the slide stops at contact. A flipping
 				// target keeps the full center distance so the attacker can reach it mid-air.
-				num3 -= ColliderRadius + opponent.ColliderRadius;
+				distanceToOpponent -= ColliderRadius + opponent.ColliderRadius;
 			}
 			// Already touching: the hit is applied at once, with no slide, and false is returned.
-			if (num3 <= 0f)
+			if (distanceToOpponent <= 0f)
 			{
 				Hit(opponent);
 				OnHitEvent();
 				Opponent = null;
 				return false;
 			}
-			num2 = ((Pos.x - opponent.Pos.x > 0f) ? (-num3) : num3);
+			slideDistance = ((Pos.x - opponent.Pos.x > 0f) ? (-distanceToOpponent) : distanceToOpponent);
 		}
 		else
 		{
-			num2 = ((this.Orientation == Side.Left) ? (-this.MissSlideDistance) : this.MissSlideDistance);
+			slideDistance = ((this.Orientation == Side.Left) ? (-this.MissSlideDistance) : this.MissSlideDistance);
 		}
 		// The hit animation is picked before the velocity is set. Teleporting inside it may
 		// already have zeroed the velocity; the line below then overwrites that.
@@ -1635,11 +1632,11 @@ public abstract class Unit : UnitBase, ISceneObject
 		if (customSlideDistance.HasValue)
 		{
 			// A custom distance keeps only the direction of the computed slide.
-			num2 = Mathf.Sign(num2) * customSlideDistance.Value;
+			slideDistance = Mathf.Sign(slideDistance) * customSlideDistance.Value;
 		}
 		// Velocity covers the gap in the slide duration; a 2-unit gap over 0.25 s gives 8 units
 		// per second.
-		this.AttackSlideVelocity = ((!doSlide) ? default(Vector3) : new Vector3(num2 / num, 0f, 0f));
+		this.AttackSlideVelocity = ((!doSlide) ? default(Vector3) : new Vector3(slideDistance / slideDuration, 0f, 0f));
 		return true;
 	}
 
@@ -1650,19 +1647,19 @@ public abstract class Unit : UnitBase, ISceneObject
 			return;
 		}
 		float pos_x = this.Pos.x;
-		float num = target.Pos.x;
-		if (!allowSlideBack && Mathf.Abs(num - pos_x) < stopDistance)
+		float target_x = target.Pos.x;
+		if (!allowSlideBack && Mathf.Abs(target_x - pos_x) < stopDistance)
 		{
 			return;
 		}
 		this.CurrentState = UnitState.Atack;
 		this.AttackSlideTimer = this.AttackSlideDuration;
-		float num2 = Mathf.Max(this.AttackSlideDuration, 1E-05f);
+		float slideDuration = Mathf.Max(this.AttackSlideDuration, 1E-05f);
 		// The target point is stopDistance short of the target, on this unit's side. With self at
 		// 0, target at 5 and stopDistance 1, the slide is 4, so over 0.2 s the speed is 20. If
 		// already closer and allowSlideBack is set, the result moves the unit back out.
-		float num3 = Mathf.MoveTowards(num, pos_x, stopDistance) - pos_x;
-		this.AttackSlideVelocity = new Vector3(num3 / num2, 0f, 0f);
+		float slideDistance = Mathf.MoveTowards(target_x, pos_x, stopDistance) - pos_x;
+		this.AttackSlideVelocity = new Vector3(slideDistance / slideDuration, 0f, 0f);
 	}
 
 	public void SlideOnHurt(Unit opponent)
@@ -1673,9 +1670,9 @@ public abstract class Unit : UnitBase, ISceneObject
 		}
 		this.HurtSlideTimer = this.HurtSlideDuration;
 		Side orientationTo = opponent.GetOrientationTo(this);
-		float num = (orientationTo == Side.Left) ? (-this.HurtSlideDistance) : this.HurtSlideDistance;
+		float slideDistance = (orientationTo == Side.Left) ? (-this.HurtSlideDistance) : this.HurtSlideDistance;
 		// Pushes the unit away from the dealer by HurtSlideDistance over HurtSlideDuration.
-		this.HurtSlideVelocity = new Vector3(num / this.HurtSlideTimer, 0f, 0f);
+		this.HurtSlideVelocity = new Vector3(slideDistance / this.HurtSlideTimer, 0f, 0f);
 	}
 
 	public virtual void OnAnimationDoneEvent()
@@ -1708,12 +1705,11 @@ public abstract class Unit : UnitBase, ISceneObject
 	public bool IsBetweenOf(ISceneObject obj1, ISceneObject obj2)
 	{
 		float pos_x = this.Pos.x;
-		float num = obj1.Pos.x - pos_x;
-		float num2 = obj2.Pos.x - pos_x;
+		float offset1 = obj1.Pos.x - pos_x;
+		float offset2 = obj2.Pos.x - pos_x;
 		// True when the two objects lie on opposite sides of this unit or one of them shares its
 		// x.
-		bool result = num * num2 <= 0f;
-		return result;
+		return offset1 * offset2 <= 0f;
 	}
 
 	public virtual void Attack(ISceneObject opponent, bool doSlide = true)
@@ -1854,23 +1850,22 @@ public abstract class Unit : UnitBase, ISceneObject
 		{
 			return 0f;
 		}
-		float num = Mathf.Abs(Pos.x - sceneObject.Pos.x) - ColliderRadius - sceneObject.ColliderRadius;
-		return num;
+		return Mathf.Abs(Pos.x - sceneObject.Pos.x) - ColliderRadius - sceneObject.ColliderRadius;
 	}
 
 	public static UnitBase.Side InvertSide(Side side)
 	{
-		int num;
+		int sideValue;
 		// Left maps to 1 and every other side to 0.
 		if (side == Side.Left)
 		{
-			num = 1;
+			sideValue = 1;
 		}
 		else
 		{
-			num = 0;
+			sideValue = 0;
 		}
-		return (Side)num;
+		return (Side)sideValue;
 	}
 
 	protected void FindWeaponAttachPoints()
@@ -1896,11 +1891,11 @@ public abstract class Unit : UnitBase, ISceneObject
 	{
 		if (this.CurrentWeapon != null && (weapon == null || this.CurrentWeapon == weapon))
 		{
-			Weapon weapon2 = this.CurrentWeapon;
+			Weapon currentWeapon = this.CurrentWeapon;
 			this.CurrentWeapon.Drop();
-			if (destroy && weapon2 != null)
+			if (destroy && currentWeapon != null)
 			{
-				weapon2.CallDestroy();
+				currentWeapon.CallDestroy();
 			}
 			// Cleared after Drop so the setter still sees the weapon while it is released.
 			this.CurrentWeapon = null;
@@ -1930,7 +1925,7 @@ public abstract class Unit : UnitBase, ISceneObject
 		{
 			return false;
 		}
-		float num = this.DeltaTime;
+		float ownDeltaTime = this.DeltaTime;
 		// Predicts both units' x one frame ahead. If the colliders would come within 0.1 of each
 		// other, or the units would pass each other (the sign of the gap flips), this unit is
 		// snapped to touch the opponent and the hit lands this frame.
@@ -1942,41 +1937,41 @@ public abstract class Unit : UnitBase, ISceneObject
 			if (unit == null || (unit.CurrentState != Unit.UnitState.Flip && this.CurrentState != Unit.UnitState.Flip))
 			{
 				float pos_x = this.Opponent.Pos.x;
-				float pos_x2 = this.Pos.x;
-				Vector3 velocity2 = this.Opponent.Velocity;
-				float num2 = pos_x - pos_x2;
+				float ownPos_x = this.Pos.x;
+				Vector3 opponentVelocity = this.Opponent.Velocity;
+				float gap = pos_x - ownPos_x;
 				float deltaTime = this.Opponent.DeltaTime;
-				float num3 = this.ColliderRadius + this.Opponent.ColliderRadius;
-				float num4 = this.DistanceBetweenColliders(this.Opponent);
-				float num5 = pos_x + deltaTime * velocity2.x;
-				float num6 = pos_x2 + velocity.x * num;
-				float num7 = num5 - num6;
-				float num8 = Mathf.Abs(num7) - num3;
-				// num2 * num7 <= 0 means the current gap and the predicted gap have opposite signs
+				float radiiSum = this.ColliderRadius + this.Opponent.ColliderRadius;
+				float colliderDistance = this.DistanceBetweenColliders(this.Opponent);
+				float predictedOpponentX = pos_x + deltaTime * opponentVelocity.x;
+				float predictedOwnX = ownPos_x + velocity.x * ownDeltaTime;
+				float predictedGap = predictedOpponentX - predictedOwnX;
+				float predictedColliderDistance = Mathf.Abs(predictedGap) - radiiSum;
+				// gap * predictedGap <= 0 means the current gap and the predicted gap have opposite signs
 				// or one is zero, so the units would swap sides.
-				if (num4 <= 0.1f || num8 <= 0.1f || num2 * num7 <= 0f)
+				if (colliderDistance <= 0.1f || predictedColliderDistance <= 0.1f || gap * predictedGap <= 0f)
 				{
 					this.AttackSlideTimer = 0f;
 					this.HurtSlideTimer = 0f;
-					float num9 = num5;
+					float snapX = predictedOpponentX;
 					// Snaps to the opponent's predicted x, offset by the summed radii on the side
 					// this unit is coming from.
-					num9 += ((velocity.x < 0f) ? num3 : (-num3));
-					base.transform.position = new Vector3(num9, base.transform.position.y, base.transform.position.z);
+					snapX += ((velocity.x < 0f) ? radiiSum : (-radiiSum));
+					base.transform.position = new Vector3(snapX, base.transform.position.y, base.transform.position.z);
 					this.AttackSlideVelocity = Vector3.zero;
 					this.OnHitEvent();
 					return true;
 				}
 			}
 		}
-		base.transform.position += velocity * num;
+		base.transform.position += velocity * ownDeltaTime;
 		return true;
 	}
 
 	protected void SnapCollidersIfIntersect(ISceneObject sceneObject)
 	{
-		float num = this.DistanceBetweenColliders(sceneObject);
-		if (num >= 0f)
+		float distance = this.DistanceBetweenColliders(sceneObject);
+		if (distance >= 0f)
 		{
 			return;
 		}
@@ -1986,8 +1981,8 @@ public abstract class Unit : UnitBase, ISceneObject
 	protected void SnapColliders(ISceneObject sceneObject)
 	{
 		float pos_x = this.Pos.x;
-		float num = this.ColliderRadius + sceneObject.ColliderRadius;
-		pos_x = sceneObject.Pos.x + ((this.Orientation == Side.Left) ? num : (-num));
+		float radiiSum = this.ColliderRadius + sceneObject.ColliderRadius;
+		pos_x = sceneObject.Pos.x + ((this.Orientation == Side.Left) ? radiiSum : (-radiiSum));
 		base.transform.position = new Vector3(pos_x, base.transform.position.y, base.transform.position.z);
 	}
 
@@ -2023,47 +2018,42 @@ public abstract class Unit : UnitBase, ISceneObject
 				fxEvent = hitEffectExchange.ExchangedEvent;
 			}
 		}
-		List<FxController.ParticleSystemContainer> result = this.FxEventMap.OnEvent(fxEvent);
-		return result;
+		return this.FxEventMap.OnEvent(fxEvent);
 	}
 
 	protected Unit.HurtType GetHurtType(Unit.HitType hitType)
 	{
-		int num = UnityEngine.Random.Range(0, 1000);
-		bool flag = this.HitReactionMap == null || !this.HitReactionMap.ReactionMap.ContainsKey(hitType);
-		if (flag)
+		int roll = UnityEngine.Random.Range(0, 1000);
+		bool noReactionConfig = this.HitReactionMap == null || !this.HitReactionMap.ReactionMap.ContainsKey(hitType);
+		if (noReactionConfig)
 		{
 			int length = Enum.GetValues(typeof(Unit.HurtType)).Length;
-			Unit.HurtType result = (Unit.HurtType)(num % length);
-			return result;
+			return (Unit.HurtType)(roll % length);
 		}
 		HitReactionMapProfile.HitActionConfig hitActionConfig = this.HitReactionMap.ReactionMap[hitType];
 		// The same random roll is reduced modulo the configured list; an empty Hurts list would
 		// throw.
-		Unit.HurtType result2 = hitActionConfig.Hurts[num % hitActionConfig.Hurts.Count];
-		return result2;
+		return hitActionConfig.Hurts[roll % hitActionConfig.Hurts.Count];
 	}
 
 	protected Unit.BlockType GetBlockType(Unit.HitType hitType)
 	{
-		int num = UnityEngine.Random.Range(0, 1000);
-		bool flag = this.HitReactionMap == null || !this.HitReactionMap.ReactionMap.ContainsKey(hitType);
-		if (flag)
+		int roll = UnityEngine.Random.Range(0, 1000);
+		bool noReactionConfig = this.HitReactionMap == null || !this.HitReactionMap.ReactionMap.ContainsKey(hitType);
+		if (noReactionConfig)
 		{
 			int length = Enum.GetValues(typeof(Unit.BlockType)).Length;
-			Unit.BlockType result = (Unit.BlockType)(num % length);
-			return result;
+			return (Unit.BlockType)(roll % length);
 		}
 		HitReactionMapProfile.HitActionConfig hitActionConfig = this.HitReactionMap.ReactionMap[hitType];
-		Unit.BlockType result2 = hitActionConfig.Blocks[num % hitActionConfig.Blocks.Count];
-		return result2;
+		return hitActionConfig.Blocks[roll % hitActionConfig.Blocks.Count];
 	}
 
 	protected Unit.DeathType GetDeathType(Unit.HitType hitType)
 	{
-		bool flag = this.HitReactionMap == null || !this.HitReactionMap.ReactionMap.ContainsKey(hitType);
-		int num = 0;
-		if (flag)
+		bool noReactionConfig = this.HitReactionMap == null || !this.HitReactionMap.ReactionMap.ContainsKey(hitType);
+		int attempts = 0;
+		if (noReactionConfig)
 		{
 			int length = Enum.GetValues(typeof(Unit.DeathType)).Length;
 			do
@@ -2075,23 +2065,23 @@ public abstract class Unit : UnitBase, ISceneObject
 				{
 					return result;
 				}
-				num++;
+				attempts++;
 			}
-			while (num < 1000);
+			while (attempts < 1000);
 		}
 		else
 		{
 			do
 			{
 				HitReactionMapProfile.HitActionConfig hitActionConfig = this.HitReactionMap.ReactionMap[hitType];
-				Unit.DeathType result2 = hitActionConfig.Deaths[UnityEngine.Random.Range(0, hitActionConfig.Deaths.Count) ];
-				if (!(this is MainCharacter) || result2 != Unit.DeathType.death_bottom_fly || hitActionConfig.Deaths.Count <= 1)
+				Unit.DeathType deathType = hitActionConfig.Deaths[UnityEngine.Random.Range(0, hitActionConfig.Deaths.Count) ];
+				if (!(this is MainCharacter) || deathType != Unit.DeathType.death_bottom_fly || hitActionConfig.Deaths.Count <= 1)
 				{
-					return result2;
+					return deathType;
 				}
-				num++;
+				attempts++;
 			}
-			while (num < 1000);
+			while (attempts < 1000);
 		}
 		Debug.LogError("GetDeathType error");
 		return Unit.DeathType.death_middle;
@@ -2177,14 +2167,14 @@ public abstract class Unit : UnitBase, ISceneObject
 		{
 			return;
 		}
-		float num = 1f;
+		float trailScale = 1f;
 		FxExcalateComponent component = Global.Instance.Character.FxExcalate;
 		if (component != null)
 		{
 			// Trail scale grows with the escalation level: with level 2 and an add of 0.25, the
 			// scale is 1.5, capped at MaxExcalationScale.
-			num += component.GetExclalationIndex(FxExcalateComponent.ExcalationType.Trail) * this.TrailMap.ExcalationScaleAdd;
-			num = Mathf.Min(num, this.TrailMap.MaxExcalationScale);
+			trailScale += component.GetExclalationIndex(FxExcalateComponent.ExcalationType.Trail) * this.TrailMap.ExcalationScaleAdd;
+			trailScale = Mathf.Min(trailScale, this.TrailMap.MaxExcalationScale);
 		}
 		FxMap.EffectAndTransformInfo effectInfo = new FxMap.EffectAndTransformInfo
 		{
@@ -2197,14 +2187,14 @@ public abstract class Unit : UnitBase, ISceneObject
 		FxController.ParticleSystemContainer particleSystemContainer = this._trail = FxController.Instance.StartEffect(effectInfo, this);
 		// A trail without particle systems is a mesh trail. It is aligned with its mount point,
 		// moved to the Dynamics layer and removed after 3 seconds.
-		bool flag = particleSystemContainer.Effect.GetComponentInChildren<ParticleSystem>() == null;
-		if (flag)
+		bool isMeshTrail = particleSystemContainer.Effect.GetComponentInChildren<ParticleSystem>() == null;
+		if (isMeshTrail)
 		{
 			particleSystemContainer.Effect.transform.localRotation = Quaternion.identity;
 			GameObjectUtility.SetRendererLayerRecursive(particleSystemContainer.Effect, LayerMask.NameToLayer("Dynamics"));
 			particleSystemContainer.Timer = 3f;
 		}
-		particleSystemContainer.Effect.transform.localScale = Vector3.one * num;
+		particleSystemContainer.Effect.transform.localScale = Vector3.one * trailScale;
 		if (this.TrailMap != null)
 		{
 			if (this._trailColorExchanges == null)
@@ -2222,21 +2212,21 @@ public abstract class Unit : UnitBase, ISceneObject
 					break;
 				}
 			}
-			Color value = (colorExchange == null) ? this.TrailMap.DefaultTintColor : colorExchange.TintColor;
-			Color value2 = (colorExchange == null) ? this.TrailMap.DefaultCoreColor : colorExchange.CoreColor;
-			Transform transform = particleSystemContainer.Effect.transform.FindChild("tint") ?? particleSystemContainer.Effect.transform;
-			Transform transform2 = particleSystemContainer.Effect.transform.FindChild("core");
-			MeshRenderer meshRenderer = (transform == null) ? null : transform.GetComponent<MeshRenderer>();
-			MeshRenderer meshRenderer2 = (transform2 == null) ? null : transform2.GetComponent<MeshRenderer>();
-			if (meshRenderer != null)
+			Color tintColor = (colorExchange == null) ? this.TrailMap.DefaultTintColor : colorExchange.TintColor;
+			Color coreColor = (colorExchange == null) ? this.TrailMap.DefaultCoreColor : colorExchange.CoreColor;
+			Transform tintTransform = particleSystemContainer.Effect.transform.FindChild("tint") ?? particleSystemContainer.Effect.transform;
+			Transform coreTransform = particleSystemContainer.Effect.transform.FindChild("core");
+			MeshRenderer tintRenderer = (tintTransform == null) ? null : tintTransform.GetComponent<MeshRenderer>();
+			MeshRenderer coreRenderer = (coreTransform == null) ? null : coreTransform.GetComponent<MeshRenderer>();
+			if (tintRenderer != null)
 			{
 				// sharedMaterial changes the material asset itself, so every renderer using it
 				// gets the new color.
-				meshRenderer.sharedMaterial.SetColor("_StaticColor", value);
+				tintRenderer.sharedMaterial.SetColor("_StaticColor", tintColor);
 			}
-			if (meshRenderer2 != null)
+			if (coreRenderer != null)
 			{
-				meshRenderer2.sharedMaterial.SetColor("_StaticColor", value2);
+				coreRenderer.sharedMaterial.SetColor("_StaticColor", coreColor);
 			}
 		}
 	}
@@ -2273,13 +2263,13 @@ public abstract class Unit : UnitBase, ISceneObject
 		float pos_x = Pos.x;
 		foreach (IInteractiveObject interactiveObject in source)
 		{
-			float num = Mathf.Abs(interactiveObject.Pos.x - pos_x);
+			float distance = Mathf.Abs(interactiveObject.Pos.x - pos_x);
 			// Keeps the object closest in x to this unit; b of -1 means nothing has been chosen
 			// yet.
-			if (result == null || ((num >= b && b >= 0f) ? false : true))
+			if (result == null || ((distance >= b && b >= 0f) ? false : true))
 			{
 				result = interactiveObject;
-				b = num;
+				b = distance;
 			}
 		}
 		return result;
