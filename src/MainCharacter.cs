@@ -555,10 +555,10 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             return;
         }
         Unit item = sceneObject as Unit;
-        Projectile item2 = sceneObject as Projectile;
+        Projectile projectile = sceneObject as Projectile;
         // Hits on non-unit, non-projectile objects and on bosses do not advance the combo; a null
         // target resets it.
-        if ((item == null && item2 == null) || (item != null && item.IsBoss))
+        if ((item == null && projectile == null) || (item != null && item.IsBoss))
         {
             return;
         }
@@ -592,10 +592,10 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         // Iterating backwards keeps indexes valid while removing.
         for (int i = _readyBuffList.Count - 1; i >= 0; i--)
         {
-            BuffStarterPair buffStarterPair2 = _readyBuffList[i];
-            if (buffStarterPair2.BuffProfile.CanBeParallellyExecuted)
+            BuffStarterPair readyPair = _readyBuffList[i];
+            if (readyPair.BuffProfile.CanBeParallellyExecuted)
             {
-                buffStarterPair2.BuffProfile.CreateBuff(base.gameObject, buffStarterPair2.BuffStarter);
+                readyPair.BuffProfile.CreateBuff(base.gameObject, readyPair.BuffStarter);
                 this._readyBuffList.RemoveAt(i);
             }
         }
@@ -617,9 +617,9 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
                 }
                 // In a boss fight only a weapon lying between the character and the boss is picked
                 // up, and at most one per tap.
-                float num = Mathf.Min(base.Pos.x, Global.Instance.CurrentBoss.Pos.x);
-                float num2 = Mathf.Max(base.Pos.x, Global.Instance.CurrentBoss.Pos.x);
-                if (weapon.Pos.x < num || weapon.Pos.x > num2)
+                float leftBound = Mathf.Min(base.Pos.x, Global.Instance.CurrentBoss.Pos.x);
+                float rightBound = Mathf.Max(base.Pos.x, Global.Instance.CurrentBoss.Pos.x);
+                if (weapon.Pos.x < leftBound || weapon.Pos.x > rightBound)
                 {
                     continue;
                 }
@@ -633,10 +633,10 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             RandomHitAnimation();
             return;
         }
-        IInteractiveObject interactiveObject2 = NearInteractiveObject;
+        IInteractiveObject target = NearInteractiveObject;
         // If the nearest thing is a weapon, an enemy that is closer, or overlaps the weapon within
         // its collider radius, is hit instead of picking the weapon up.
-        if (interactiveObject2 is Weapon)
+        if (target is Weapon)
         {
             Enemy enemy = null;
             if (Global.Instance.IsBossFight)
@@ -646,32 +646,32 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             }
             if (enemy == null)
             {
-                float num3 = GetFullHitRange(Orientation);
+                float nearestDistance = GetFullHitRange(Orientation);
                 IEnumerable<Enemy> source = NearAllInteractiveObjectsInSide.OfType<Enemy>();
                 foreach (Enemy item in source)
                 {
                     // Distance is measured to the enemy's collider edge; ties go to the later
                     // enemy because only a strictly larger distance is skipped.
-                    float num4 = Mathf.Abs(item.Pos.x - Pos.x) - item.ColliderRadius;
-                    if (num4 > num3)
+                    float distance = Mathf.Abs(item.Pos.x - Pos.x) - item.ColliderRadius;
+                    if (distance > nearestDistance)
                     {
                         continue;
                     }
-                    num3 = num4;
+                    nearestDistance = distance;
                     enemy = item;
                 }
             }
             if (enemy != null)
             {
-                float num5 = enemy.Pos.x - Pos.x;
-                float num6 = interactiveObject2.Pos.x - Pos.x;
-                if (Mathf.Abs(num5) < Mathf.Abs(num6) || Mathf.Abs(num5 - num6) < enemy.ColliderRadius)
+                float enemyOffset = enemy.Pos.x - Pos.x;
+                float weaponOffset = target.Pos.x - Pos.x;
+                if (Mathf.Abs(enemyOffset) < Mathf.Abs(weaponOffset) || Mathf.Abs(enemyOffset - weaponOffset) < enemy.ColliderRadius)
                 {
-                    interactiveObject2 = enemy;
+                    target = enemy;
                 }
             }
         }
-        IsGuiMissed = (interactiveObject2 == null);
+        IsGuiMissed = (target == null);
         if (IsGuiMissed)
         {
             ResetFxExcalation();
@@ -686,8 +686,8 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             {
                 // With something within the long-miss distance the slide uses the default
                 // distance; otherwise the shorter miss slide is used.
-                float? num7 = this.IsAnyInteractiveObjectInLongMissDistance ? null : new float?(this.Profile.ShortMissSlideDistance);
-                this.SlideAndAttack(null, true, num7);
+                float? missSlideDistance = this.IsAnyInteractiveObjectInLongMissDistance ? null : new float?(this.Profile.ShortMissSlideDistance);
+                this.SlideAndAttack(null, true, missSlideDistance);
             }
             // The miss animation is pinned until the ignore-input timer expires and clears this
             // lock.
@@ -700,19 +700,19 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             SoundController.Instance.PlaySound(SoundControllerProfile.SoundType.Atack, 7);
             return;
         }
-        Enemy enemy2 = interactiveObject2 as Enemy;
-        if (enemy2 != null)
+        Enemy targetEnemy = target as Enemy;
+        if (targetEnemy != null)
         {
             if (this.PreHitEnemyEvent != null)
             {
-                this.PreHitEnemyEvent(enemy2);
+                this.PreHitEnemyEvent(targetEnemy);
             }
         }
         // The stay timer is cleared only when the interaction succeeds.
-        if (interactiveObject2.Interact(this))
+        if (target.Interact(this))
         {
             this._stayInPosTimer = 0f;
-            if (this.IsObjectInFlawlessZone(interactiveObject2))
+            if (this.IsObjectInFlawlessZone(target))
             {
                 CombatSceneGuiMap.Instance.SetFlawlessTimer();
             }
@@ -738,8 +738,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
 
     public override IEnumerable<Unit> FindEnemiesInHitRange()
     {
-        IEnumerable<Unit> enumerable = this.FindUnitsInRange<Enemy>().Cast<Unit>();
-        return enumerable;
+        return this.FindUnitsInRange<Enemy>().Cast<Unit>();
     }
 
     protected override void Start()
@@ -768,23 +767,22 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             {
                 Enemy currentBoss = Global.Instance.CurrentBoss;
                 // In a boss fight only the boss counts, and only when it is on the facing side.
-                Enemy enemy = (GetOrientationTo(currentBoss) != Orientation) ? null : currentBoss;
-                return enemy;
+                return (GetOrientationTo(currentBoss) != Orientation) ? null : currentBoss;
             }
-            float num = GetFullHitRange(Orientation);
+            float nearestDistance = GetFullHitRange(Orientation);
             IInteractiveObject interactiveObject = null;
-            IEnumerable<IInteractiveObject> enumerable = NearAllInteractiveObjectsInSide;
-            foreach (IInteractiveObject interactiveObject2 in enumerable)
+            IEnumerable<IInteractiveObject> candidates = NearAllInteractiveObjectsInSide;
+            foreach (IInteractiveObject candidate in candidates)
             {
                 // The nearest object wins, measured to its collider edge and limited by the full
                 // hit range of the facing side; an empty side gives null.
-                float num2 = Mathf.Abs(interactiveObject2.Pos.x - base.Pos.x) - interactiveObject2.ColliderRadius;
-                if (num2 > num)
+                float distance = Mathf.Abs(candidate.Pos.x - base.Pos.x) - candidate.ColliderRadius;
+                if (distance > nearestDistance)
                 {
                     continue;
                 }
-                num = num2;
-                interactiveObject = interactiveObject2;
+                nearestDistance = distance;
+                interactiveObject = candidate;
             }
             return interactiveObject;
         }
@@ -799,8 +797,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             {
                 return false;
             }
-            bool flag = nearAllInteractiveObjectsInSide.Any((IInteractiveObject x) => x.IsActive && Mathf.Abs(x.Pos.x - Pos.x) - x.ColliderRadius <= this.Profile.FarEnemyDistanceForShortMiss);
-            return flag;
+            return nearAllInteractiveObjectsInSide.Any((IInteractiveObject x) => x.IsActive && Mathf.Abs(x.Pos.x - Pos.x) - x.ColliderRadius <= this.Profile.FarEnemyDistanceForShortMiss);
         }
     }
 
@@ -810,12 +807,11 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         {
             // Units that cannot be interacted with while flipping are excluded; an object exactly
             // at the character's x counts for both sides.
-            IEnumerable<IInteractiveObject> enumerable = from x in AllActiveInteractiveObjects
+            return from x in AllActiveInteractiveObjects
                                                          where (x as Unit) == null || (x as Unit).IsCanInteractOnFlip
                                                          let deltaX = x.Pos.x - Pos.x
                                                          where Orientation == UnitBase.Side.Left ? deltaX <= 0f : deltaX >= 0f
                                                          select x;
-            return enumerable;
         }
     }
 
@@ -832,22 +828,21 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         get
         {
             Enemy currentBoss = Global.Instance.CurrentBoss;
-            IEnumerable<IInteractiveObject> enumerable;
+            IEnumerable<IInteractiveObject> candidates;
             if (currentBoss == null)
             {
                 // With a boss present, the boss is the only candidate even if it is not active.
-                IEnumerable<IInteractiveObject> enumerable2 = Global.Instance.AllInteractiveObjects.Where((IInteractiveObject x) => x.IsActive);
-                enumerable = enumerable2;
+                IEnumerable<IInteractiveObject> activeObjects = Global.Instance.AllInteractiveObjects.Where((IInteractiveObject x) => x.IsActive);
+                candidates = activeObjects;
             }
             else
             {
-                enumerable = new IInteractiveObject[]
+                candidates = new IInteractiveObject[]
                 {
                     currentBoss
                 };
             }
-            IEnumerable<IInteractiveObject> enumerable3 = enumerable;
-            return enumerable3;
+            return candidates;
         }
     }
 
@@ -855,14 +850,13 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
     {
         get
         {
-            IEnumerable<IInteractiveObject> enumerable =
+            return
                  from x in AllActiveInteractiveObjects
                  let side = GetOrientationTo(x)
                  let hitRange = GetFullHitRange(side)
                  let deltaX = Mathf.Abs(x.Pos.x - Pos.x)
                  where deltaX <= hitRange
                  select x;
-            return enumerable;
         }
     }
 
@@ -871,10 +865,9 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         get
         {
             float hitRange = GetFullHitRange(Orientation);
-            IEnumerable<IInteractiveObject> enumerable = from x in NearAllInteractiveObjectsInSide
+            return from x in NearAllInteractiveObjectsInSide
                                                          where Mathf.Abs(x.Pos.x - Pos.x) <= hitRange
                                                          select x;
-            return enumerable;
         }
     }
 
@@ -884,11 +877,11 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         {
             return false;
         }
-        float num = GetFullHitRange(GetOrientationTo(obj));
+        float hitRange = GetFullHitRange(GetOrientationTo(obj));
         // Range test is strict: an object whose collider edge is exactly at full hit range is out
         // of range.
-        float num2 = Mathf.Abs(obj.Pos.x - Pos.x) - obj.ColliderRadius;
-        return num2 < num;
+        float distance = Mathf.Abs(obj.Pos.x - Pos.x) - obj.ColliderRadius;
+        return distance < hitRange;
     }
 
     public void AddHealth(int health)
@@ -947,27 +940,27 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             // than MinSpecialIdleFreeTime to attack, or none exist.
             List<IInteractiveObject> list = AllInteractiveObjects.Where((IInteractiveObject iobj) => iobj != null && !iobj.IsDead && (iobj is Projectile || iobj is Enemy)).ToList<IInteractiveObject>();
             IInteractiveObject interactiveObject = (list.Count != 0) ? list.MinBy((IInteractiveObject iobj) => Mathf.Abs(iobj.Pos.x - Pos.x)) : null;
-            bool flag = interactiveObject == null || interactiveObject.RecalcTimeToAttack() > Profile.MinSpecialIdleFreeTime;
-            int num = (!(CurrentWeapon != null)) ? 0 : CurrentWeapon.Exchanger.MainState;
-            if (!this._specialIdleSet && flag)
+            bool hasFreeTime = interactiveObject == null || interactiveObject.RecalcTimeToAttack() > Profile.MinSpecialIdleFreeTime;
+            int mainState = (!(CurrentWeapon != null)) ? 0 : CurrentWeapon.Exchanger.MainState;
+            if (!this._specialIdleSet && hasFreeTime)
             {
                 this._specialIdleRefreshTimer = Profile.SpecialIdleDuration;
                 WeaponAnimationExchangeProfile.SpecialIdle specialIdle = (!(CurrentWeapon != null)) ? new WeaponAnimationExchangeProfile.SpecialIdle
                 {
                     Event = FxEventMapProfile.FxEvent.None
                 } : CurrentWeapon.Exchanger.GetRandomSpecialIdle();
-                UnitAnimator.SetInteger(MainAnimationStateNameHash, num);
+                UnitAnimator.SetInteger(MainAnimationStateNameHash, mainState);
                 UnitAnimator.SetInteger(StateTypeNameHash, (int)specialIdle.Type);
                 this._specialIdleParticles = this.OnFxEvent(specialIdle.Event, true);
                 this._specialIdleSet = true;
             }
             else
             {
-                UnitAnimator.SetInteger(MainAnimationStateNameHash, num);
+                UnitAnimator.SetInteger(MainAnimationStateNameHash, mainState);
                 UnitAnimator.SetInteger(StateTypeNameHash, 0);
                 // After a special idle ends the next one waits MinSpecialIdleInterval; otherwise
                 // the check repeats after 0.1 seconds.
-                this._specialIdleRefreshTimer = (((!flag || !this._specialIdleSet) ? 0.1f : this.Profile.MinSpecialIdleInterval));
+                this._specialIdleRefreshTimer = (((!hasFreeTime || !this._specialIdleSet) ? 0.1f : this.Profile.MinSpecialIdleInterval));
                 this._specialIdleSet = false;
             }
         }
@@ -1049,8 +1042,8 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             return false;
         }
         LesserDeflectionBuff component = base.GetComponent<LesserDeflectionBuff>();
-        bool flag = component != null && component.AllowReflectHit(damageDealer, damage);
-        if (!flag)
+        bool canReflect = component != null && component.AllowReflectHit(damageDealer, damage);
+        if (!canReflect)
         {
             return false;
         }
@@ -1123,10 +1116,10 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         }
         // Falls back to the damage dealer when the projectile is gone; this is dereferenced, so
         // one of the two must be present.
-        ISceneObject sceneObject2 = (!(projectile != null) || projectile.IsDestroyed) ? (ISceneObject)damageDealer : projectile;
-        if (!sceneObject2.IsDestroyed && !Global.Instance.IsBossFight)
+        ISceneObject hitSource = (!(projectile != null) || projectile.IsDestroyed) ? (ISceneObject)damageDealer : projectile;
+        if (!hitSource.IsDestroyed && !Global.Instance.IsBossFight)
         {
-            UnitBase.Side orientationTo = GetOrientationTo(sceneObject2);
+            UnitBase.Side orientationTo = GetOrientationTo(hitSource);
             RotateToSide(orientationTo);
         }
         // Input is locked after any hurt call, even a reflected one.
@@ -1200,8 +1193,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         {
             return false;
         }
-        bool flag = CurrentScoring.IsObjectInFlawlessZone(sceneObject);
-        return flag;
+        return CurrentScoring.IsObjectInFlawlessZone(sceneObject);
     }
 
     public void OnEnemyIncome(Unit enemy)
@@ -1235,46 +1227,46 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         {
             return;
         }
-        IEnumerable<IInteractiveObject> enumerable = from x in allActiveInteractiveObjects
+        IEnumerable<IInteractiveObject> leftEnemies = from x in allActiveInteractiveObjects
                                                      where GetOrientationTo(x) == UnitBase.Side.Left && Mathf.Abs(x.Pos.x - this.Pos.x) < Profile.MinReactionDistance
                                                      select x;
-        IEnumerable<IInteractiveObject> enumerable2 = from x in allActiveInteractiveObjects
+        IEnumerable<IInteractiveObject> rightEnemies = from x in allActiveInteractiveObjects
                                                       where GetOrientationTo(x) == UnitBase.Side.Right && Mathf.Abs(x.Pos.x - this.Pos.x) < Profile.MinReactionDistance
                                                       select x;
-        bool flag = enumerable.Any<IInteractiveObject>();
-        bool flag2 = enumerable2.Any<IInteractiveObject>();
+        bool hasLeftEnemies = leftEnemies.Any<IInteractiveObject>();
+        bool hasRightEnemies = rightEnemies.Any<IInteractiveObject>();
         // If threats inside reaction distance are on only one side, face that side.
-        if (flag != flag2)
+        if (hasLeftEnemies != hasRightEnemies)
         {
-            this.RotateToSide((!flag) ? UnitBase.Side.Right : UnitBase.Side.Left);
+            this.RotateToSide((!hasLeftEnemies) ? UnitBase.Side.Right : UnitBase.Side.Left);
             return;
         }
         float fullLeftHitRange = this.FullLeftHitRange;
         float fullRightHitRange = this.FullRightHitRange;
-        IEnumerable<IInteractiveObject> enumerable3 = from x in enumerable
+        IEnumerable<IInteractiveObject> leftEnemiesInReach = from x in leftEnemies
                                                       where Mathf.Abs(x.Pos.x - this.Pos.x) <= fullLeftHitRange
                                                       select x;
-        IEnumerable<IInteractiveObject> enumerable4 = from x in enumerable2
+        IEnumerable<IInteractiveObject> rightEnemiesInReach = from x in rightEnemies
                                                       where Mathf.Abs(x.Pos.x - this.Pos.x) <= fullRightHitRange
                                                       select x;
-        bool flag3 = enumerable3.Any<IInteractiveObject>();
-        bool flag4 = enumerable4.Any<IInteractiveObject>();
+        bool hasLeftEnemiesInReach = leftEnemiesInReach.Any<IInteractiveObject>();
+        bool hasRightEnemiesInReach = rightEnemiesInReach.Any<IInteractiveObject>();
         // Threats in reach on both sides keep the current facing.
-        if (flag3 && flag4)
+        if (hasLeftEnemiesInReach && hasRightEnemiesInReach)
         {
             return;
         }
-        if (flag3 != flag4)
+        if (hasLeftEnemiesInReach != hasRightEnemiesInReach)
         {
-            this.RotateToSide((!flag3) ? UnitBase.Side.Right : UnitBase.Side.Left);
+            this.RotateToSide((!hasLeftEnemiesInReach) ? UnitBase.Side.Right : UnitBase.Side.Left);
             return;
         }
         // 99999 stands in for no threat on that side so the other side wins the comparison.
-        float num = (!flag) ? 99999f : enumerable.Min((IInteractiveObject x) => Math.Abs(x.Pos.x - this.Pos.x));
-        float num2 = (!flag2) ? 99999f : enumerable2.Min((IInteractiveObject x) => Math.Abs(x.Pos.x - this.Pos.x));
-        if (Mathf.Min(num, num2) < Profile.MinReactionDistance)
+        float leftDistance = (!hasLeftEnemies) ? 99999f : leftEnemies.Min((IInteractiveObject x) => Math.Abs(x.Pos.x - this.Pos.x));
+        float rightDistance = (!hasRightEnemies) ? 99999f : rightEnemies.Min((IInteractiveObject x) => Math.Abs(x.Pos.x - this.Pos.x));
+        if (Mathf.Min(leftDistance, rightDistance) < Profile.MinReactionDistance)
         {
-            UnitBase.Side orientation = (num < num2) ? UnitBase.Side.Left : UnitBase.Side.Right;
+            UnitBase.Side orientation = (leftDistance < rightDistance) ? UnitBase.Side.Left : UnitBase.Side.Right;
             this.RotateToSide(orientation);
         }
     }
@@ -1318,8 +1310,7 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         {
             this.CheckForLongAttack(opponent);
         }
-        bool result = base.SlideAndAttack(opponent, doSlide, customSlideDistance);
-        return result;
+        return base.SlideAndAttack(opponent, doSlide, customSlideDistance);
     }
 
     private void CheckForLongAttack(ISceneObject opponent)
@@ -1327,10 +1318,10 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         UnitBase.Side orientationTo = this.GetOrientationTo(opponent);
         // This uses only the strike reach, without chaining, so a hit on a chained enemy beyond
         // normal reach counts as a long attack.
-        float num = (orientationTo != UnitBase.Side.Left) ? (this.RightHitRange + this.WeaponHitRange + this.AdditionalHitRange) : (this.LeftHitRange + this.WeaponHitRange + this.AdditionalHitRange);
+        float strikeReach = (orientationTo != UnitBase.Side.Left) ? (this.RightHitRange + this.WeaponHitRange + this.AdditionalHitRange) : (this.LeftHitRange + this.WeaponHitRange + this.AdditionalHitRange);
         // Adding the character's own radius compares the distance from the character's centre; at
         // or beyond the strike reach the motion effect plays.
-        if (this.DistanceBetweenColliders(opponent) + this.ColliderRadius >= num)
+        if (this.DistanceBetweenColliders(opponent) + this.ColliderRadius >= strikeReach)
         {
             MotionEffectController.Instance.StartMotionEffect(base.gameObject, null);
         }
@@ -1436,22 +1427,22 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
     {
         Weapon currentWeapon = CurrentWeapon;
         ISceneObject opponent = Opponent;
-        bool flag = base.OnHitEvent();
+        bool hitLanded = base.OnHitEvent();
         if (opponent == null)
         {
-            return flag;
+            return hitLanded;
         }
         CurrentScoring.OnHitSuccess((currentWeapon == null) ? Scoring.HitType.Unarmed : Scoring.HitType.MeleeWeapon, null, null);
-        return flag;
+        return hitLanded;
     }
 
     public override bool UpdatePosition()
     {
         Vector3 pos = Pos;
         bool result = base.UpdatePosition();
-        Vector3 pos2 = Pos;
+        Vector3 newPos = Pos;
         // The GUI hit range is refreshed only when x moved, or always during warm-up.
-        if (Mathf.Abs(pos.x - pos2.x) >= 0.0001f || WarmingController.Instance.IsWarmingPlaying)
+        if (Mathf.Abs(pos.x - newPos.x) >= 0.0001f || WarmingController.Instance.IsWarmingPlaying)
         {
             CombatSceneGuiMap.Instance.UpdateHitRange();
         }
@@ -1646,10 +1637,9 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
 
     public override IEnumerable<T> FindUnitsInRange<T>()
     {
-        IEnumerable<T> enumerable = from x in UnityEngine.Object.FindObjectsOfType<T>()
+        return from x in UnityEngine.Object.FindObjectsOfType<T>()
                                     where IsInRange(x)
                                     select x;
-        return enumerable;
     }
 
     public void OnEnemyFlipped(Unit flipper)
@@ -1707,13 +1697,13 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
         // Chaining only considers enemies within 80% of half the scene width; with a scene width
         // of 20 that is 8 units between colliders.
         float chainDistance = CombatCamera.Instance.SceneWidth / 2f * 0.8f;
-        IEnumerable<Enemy> enumerable = from x in Global.Instance.AllInteractiveObjects.OfType<Enemy>()
+        IEnumerable<Enemy> candidates = from x in Global.Instance.AllInteractiveObjects.OfType<Enemy>()
                                         where !x.IsDead && x.IsActive && x.NextEnemy == null && DistanceBetweenColliders(x) <= chainDistance && !x.IsInCharactersChain
                                         select x;
         // Enemies are chained in enumeration order until the banked time runs out; an enemy whose
         // normal attack time exceeds what is left is skipped, but later cheaper ones can still be
         // added.
-        foreach (Enemy enemy in enumerable)
+        foreach (Enemy enemy in candidates)
         {
             float normalTimeToAttack = enemy.NormalTimeToAttack;
             if (normalTimeToAttack > wastedTime)
@@ -1773,21 +1763,21 @@ public partial class MainCharacter : Unit, IInputListener, IInteractiveObjectLis
             // Each chained target's reach is its near collider edge plus a 0.01 margin so the
             // range strictly covers it; for example an enemy at 4.0 units with radius 0.5 gives
             // 3.51.
-            float num = Mathf.Abs(x - interactiveObject.Pos.x) - interactiveObject.ColliderRadius + 0.01f;
-            if (num <= this.LeftChainingRange)
+            float leftReach = Mathf.Abs(x - interactiveObject.Pos.x) - interactiveObject.ColliderRadius + 0.01f;
+            if (leftReach <= this.LeftChainingRange)
             {
                 continue;
             }
-            this.LeftChainingRange = num;
+            this.LeftChainingRange = leftReach;
         }
-        foreach (IInteractiveObject interactiveObject2 in this.RightChainingTargets)
+        foreach (IInteractiveObject rightTarget in this.RightChainingTargets)
         {
-            float num2 = Mathf.Abs(x - interactiveObject2.Pos.x) - interactiveObject2.ColliderRadius + 0.01f;
-            if (num2 <= this.RightChainingRange)
+            float rightReach = Mathf.Abs(x - rightTarget.Pos.x) - rightTarget.ColliderRadius + 0.01f;
+            if (rightReach <= this.RightChainingRange)
             {
                 continue;
             }
-            this.RightChainingRange = num2;
+            this.RightChainingRange = rightReach;
         }
     }
 
