@@ -1484,27 +1484,27 @@ public class Enemy : Unit, IInteractiveObject
 			backWeapon.CallDestroy();
 		}
 		this.CurrentWeapon = (this.BackWeapon = null);
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(newProfile.EnemyPrefab, base.transform.position, base.transform.rotation);
+		GameObject newPrefab = (GameObject)UnityEngine.Object.Instantiate(newProfile.EnemyPrefab, base.transform.position, base.transform.rotation);
 		// The child list is copied to an array first, because changing parents while looping over
 		// the transform would change the list being read.
-		foreach (Transform transform in (from Transform t in base.transform
+		foreach (Transform oldChild in (from Transform t in base.transform
 		select t).ToArray<Transform>())
 		{
-			transform.parent = null;
-			UnityEngine.Object.Destroy(transform.gameObject);
+			oldChild.parent = null;
+			UnityEngine.Object.Destroy(oldChild.gameObject);
 		}
-		foreach (Transform transform2 in (from Transform t in gameObject.transform
+		foreach (Transform newChild in (from Transform t in newPrefab.transform
 		select t).ToArray<Transform>())
 		{
-			transform2.parent = base.transform;
+			newChild.parent = base.transform;
 		}
-		Animator prefabAnimator = gameObject.GetComponent<Animator>();
+		Animator prefabAnimator = newPrefab.GetComponent<Animator>();
 		// The old animator is removed at once, so AddComponent can add a new one in this frame.
 		UnityEngine.Object.DestroyImmediate(this.UnitAnimator);
 		this.UnitAnimator = base.gameObject.AddComponent<Animator>();
 		this.UnitAnimator.avatar = prefabAnimator.avatar;
 		this.UnitAnimator.runtimeAnimatorController = prefabAnimator.runtimeAnimatorController;
-		UnityEngine.Object.Destroy(gameObject);
+		UnityEngine.Object.Destroy(newPrefab);
 		this.InitProfile(newProfile);
 		UnityEngine.Object.Destroy(this.FxEventMap);
 		this.FxEventMap = FxController.Instance.SetFxMap(base.gameObject);
