@@ -333,7 +333,7 @@ public class UIMedal : MonoBehaviour
         if (JustBoughtMedal && LiveController.Instance != null)
         {
             StopCoroutine("DelayedRestoreMedal");
-            StartCoroutine(DelayedRestoreMedal());
+            StartCoroutine("DelayedRestoreMedal");
         }
                 
 
