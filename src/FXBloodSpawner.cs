@@ -137,8 +137,7 @@ public class FXBloodSpawner : MonoBehaviour {
             Vector3 pos = diff * i + _lastSpawnPos + dir * EmittersMoveSpeed * tick * (toSpawn - i + 1);
             Quaternion rot = Quaternion.Lerp(_lastSpawnRotation, myRot, i / ((float)toSpawn + 1));
 
-            var particle = GetParticle(pos, rot);
-            particle.Timer = particle.StartLifetime + TimeWarpContoller.Instance.ParticleEffectTime;
+            GetParticle(pos, rot);
 
             // Stops once nothing has spawned for 0.3 s, for example when the body comes to rest.
             _timeFromLastSpawn = 0;
